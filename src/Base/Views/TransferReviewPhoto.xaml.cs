@@ -1,0 +1,71 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Threading.Tasks;
+using TorvaNia.Base.Controllers;
+using TorvaNia.Base.Models;
+using Plugin.Media;
+using TorvaNia.Base.Services;
+using System.IO;
+
+namespace TorvaNia.Base.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TransferReviewPhoto : BasePage
+    {
+        private TransferModel Data;
+        private TransferPages PageID = TransferPages.PhotoReview;
+
+        public TransferReviewPhoto(TransferModel data)
+        {
+            Data = data;
+
+            InitializeComponent();
+
+            TitleBar.TitleBarText = "Transfer Rx";
+
+            var stream = new MemoryStream(data.ImageTransfer.bTransferImage);
+            // The factory hands back the same MemoryStream on every call, so a second load by the
+            // Image would read from the end of an already-consumed stream.
+            ReviewPhoto.Source = ImageSource.FromStream(() => { return stream; });
+            // Height is set to the screen width, giving a square box; with Aspect.Fill the photo
+            // is stretched to it rather than letterboxed.
+            ReviewPhoto.HeightRequest = Screen.Width;
+
+            ReviewPhoto.Aspect = Aspect.Fill;
+        }
+
+        async void Cancel_Clicked(object sender, EventArgs e)
+        {
+            await TransferController.BackBtnClicked(PageID, Data);
+        }
+
+        async void ConfirmUsePhoto(object sender, EventArgs e)
+        {
+            await TransferController.BackBtnClicked(PageID, Data);
+        }
+
+        async void RetakePhoto(object sender, EventArgs e)
+        {
+            // The page is popped before the camera opens, so the next page is chosen from Data
+            // after the retake.
+            await Navigation.PopAsync();
+
+            if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported)
+                Data.ImageTransfer.bTransferImage = await TransferController.TakeTransferPhoto();
+
+            NavController.SwitchPage(TransferController.GetNextPage(Data),true);
+        }
+
+        protected async override Task<bool> OnBackActionAsync()
+        {
+            await ShowActivityIndicator(async () =>
+            {
+                await TransferController.BackBtnClicked(PageID, Data);
+            });
+
+            // Returning true marks the back action as handled here.
+            return true;
+        }
+    }
+}

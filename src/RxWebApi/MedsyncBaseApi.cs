@@ -1,0 +1,87 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using Newtonsoft.Json;
+using System.Threading.Tasks;
+using TorvaNia.Base.Services.Diagnostics;
+
+namespace TorvaNia.RxWebApi
+{
+    /// <summary>
+    /// Stands alone instead of deriving from BaseApi. HttpClient must be assigned before any call.
+    /// </summary>
+    public class MedsyncBaseApi
+    {
+        public HttpClient HttpClient {get;set;}
+
+        public async Task<ApiResponse<BrandModel>> GetBrand(BrandInfo info)
+        {
+            return await SendPostAsync<BrandModel>("Contact/GetBrand", JsonConvert.SerializeObject(info));
+        }
+
+        public async Task<ApiResponse<CompanyStore[]>> GetStores(StoreLookupInfo info)
+        {
+            var response = await SendPostAsync<CompanyStore[]>("Store/GetStores", JsonConvert.SerializeObject(info));
+            return response;
+        }
+
+        /// <summary>
+        /// brandInfo is dereferenced before SendPostAsync's try block, so a null brandInfo throws
+        /// to the caller instead of becoming an ErrorResponse.
+        /// </summary>
+        public async Task<ApiResponse<MedsyncCompanyStore[]>> GetStoresMedSync(StoreLookupInfo info, BrandInfo brandInfo)
+        {
+            var response = await SendPostAsync<MedsyncCompanyStore[]>("Store/GetStoresMedSync", JsonConvert.SerializeObject(info), null, brandInfo.uidDeviceID, true);
+            return response;
+        }
+
+        public async Task<ApiResponse<MedsyncCompanyStore[]>> GetStoresByZipCodeMedsync(StoreLookupInfo info, BrandInfo brandInfo)
+        {
+            var response = await SendPostAsync<MedsyncCompanyStore[]>("Store/GetStoresByZipCodeMedsync", JsonConvert.SerializeObject(info), null, brandInfo.uidDeviceID, true);
+            return response;
+        }
+
+        public async Task<ApiResponse<GPS>> GetForwardGeocode(AddressInfo info, BrandInfo brandInfo)
+        {
+            return await SendPostAsync<GPS>("Store/GetForwardGeocode", JsonConvert.SerializeObject(info), null, brandInfo.uidDeviceID, true);
+        }
+
+
+        #region Base ApiCLient logic
+
+        /// <summary>
+        /// Works like BaseApi.SendPostAsync: any exception, a null HttpClient included, is logged
+        /// under apiMethod and returned as an ErrorResponse with code 500 and the exception's
+        /// message.
+        /// </summary>
+        protected virtual async Task<ApiResponse<T>> SendPostAsync<T>(string apiMethod, string content, Guid? contactID = null, Guid? idDeviceId = null, bool useBrandHeader = false)
+        {
+            ApiResponse<T> response;
+            try
+            {
+                if (contactID != null)
+                    HttpClient.DefaultRequestHeaders.Add("contact-id", contactID.Value.ToString());
+
+                var stringContent = new StringContent(content, System.Text.Encoding.UTF8, "application/json");
+                var rawresponse = await HttpClient.PostAsync(apiMethod, stringContent);
+                var rawhtml = await rawresponse.Content.ReadAsStringAsync();
+                Console.WriteLine(rawhtml);
+
+                // Cleared after the reply is read, so a later call without a contactID goes out
+                // without the header.
+                HttpClient.DefaultRequestHeaders.Remove("contact-id");
+
+                response = JsonConvert.DeserializeObject<ApiResponse<T>>(rawhtml);
+            }
+            catch (Exception ex)
+            {
+                Analytics.LogException(ex, apiMethod);
+                response = ApiResponse<T>.ErrorResponse((int)HttpStatusCode.InternalServerError, ex.Message);
+            }
+
+            return response;
+        }
+
+        #endregion
+    }
+}

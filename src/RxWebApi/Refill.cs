@@ -1,0 +1,193 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+using Newtonsoft.Json;
+
+namespace TorvaNia.RxWebApi
+{
+    /// <summary>
+    /// Body for SubmitRefillContactName, posted as {"vcRequestName": ...}.
+    /// </summary>
+    public class RefillNameInfo
+    {
+        public String vcRequestName { get; set; }
+    }
+
+    /// <summary>
+    /// Same fields as ValidateRefillSubmit, except that one fDistance replaces the latitude and
+    /// longitude pair.
+    /// </summary>
+    public class PrevalidateInfo
+    {
+        public String vcRequestName { get; set; }
+        public int iPharmacyID { get; set; }
+        public string vcPharmacyPhone { get; set; }
+        public double fDistance { get; set; }
+        public DateTime dtDOB { get; set; }
+        public string vcRemNumber { get; set; }
+    }
+
+    public class ValidateRefillSubmit
+    {
+        public String vcRequestName { get; set; }
+        public int iPharmacyID { get; set; }
+        public string vcPharmacyPhone { get; set; }
+        public double fLatitude { get; set; }
+        public double fLongitude { get; set; }
+        public DateTime dtDOB { get; set; }
+        public string vcRemNumber { get; set; }
+    }
+
+    /// <summary>
+    /// dtRefillAvailable and dtPrevRefilled are nullable, so a JSON null or a missing value leaves
+    /// them null instead of failing deserialization.
+    /// </summary>
+    public class RefillDetails
+    {
+        public string vcDrugName { get; set; }
+        public decimal mCopay { get; set; }
+        public int iDrugId { get; set; }
+        public int iRPXNum { get; set; }
+        public int iStatus { get; set; }
+        public DateTime? dtRefillAvailable { get; set; }
+        public int iRefillsAllowed { get; set; }
+        public int iRefillsMade { get; set; }
+        public DateTime? dtPrevRefilled { get; set; }
+        public int iGPIwSub { get; set; }
+        public int iGPIwoSub { get; set; }
+        public int iMaxDays { get; set; }
+        public bool wBio { get; set; }
+        public bool wDrugInfoAvailable { get; set; }
+        public bool wPICAvailable { get; set; }
+        public string vcDrugInfoURL { get; set; }
+        public string vcPICURL { get; set; }
+        public string vcStoreVisitable { get; set; }
+    }
+    /// <summary>
+    /// iValidationTokenID is the value that SubmitRefillInfo sends back. Both arrays stay null when
+    /// the reply omits them.
+    /// </summary>
+    public class ValidateRefillResultInfo
+    {
+        public int iValidationTokenID { get; set; }
+        public bool wSuccess { get; set; }
+        public RefillDetails[] DrugsAvailableForRefill { get; set; }
+        public RefillDetails[] DrugsNotAvailableForRefill { get; set; }
+    }
+
+    public class PushTokenInfo
+    {
+        public int iType { get; set; }
+        public string nvcToken { get; set; }
+    }
+
+    public class SubmitRefillInfo
+    {
+        public int iValidationTokenID { get; set; }
+        public int iSubmitValue { get; set; }
+        public int iLanguageID { get; set; }
+    }
+
+    public class RefillResultInfo
+    {
+        public bool wSuccess { get; set; }
+        public string ResultMessage { get; set; }
+    }
+
+    public class TransferInfo
+    {
+        public string vcRequestName { get; set; }
+        public int iPharmacyID { get; set; }
+        public string vcPharmacyPhone { get; set; }
+        public double fDistance { get; set; }
+        public string vcRemNumber { get; set; }
+        /// <summary>
+        /// Despite its prefix this is a DateTime, so Json.NET writes it as a date, not as free
+        /// text.
+        /// </summary>
+        public DateTime vcRxDOB { get; set; }
+        public int iLanguageID { get; set; }
+    }
+
+    public class TransferInfoWithImage
+    {
+        public TransferInfo transferInfo { get; set; }
+        public bool includeaPicture { get; set; }
+        public string imageType { get; set; }
+        /// <summary>
+        /// Json.NET writes a byte[] as a base64 string, so this holds the raw image bytes.
+        /// </summary>
+        public byte[] imagebase64 { get; set; }
+    }
+
+    public class BarcodeInfo
+    {
+        public string barcode { get; set; }
+    }
+
+    /// <summary>
+    /// Each call serializes its argument with Json.NET and posts it to a relative path under
+    /// Refill/. Where a contactId is taken, it goes out as the contact-id header for that request.
+    /// </summary>
+    public class Refill : BaseApi, IRefill
+    {
+        public Refill(string baseUrl, HttpClient httpClient) : base(baseUrl, httpClient)
+        {
+        }
+
+        public async Task<ApiResponse<string>> SubmitRefillContactName(RefillNameInfo info, Guid contactId)
+        {
+            return await this.SendPostAsync<String>("Refill/SubmitRefillContactName", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<CompanyStore>> PrevalidateRefill(PrevalidateInfo info, Guid contactId)
+        {
+            return await this.SendPostAsync<CompanyStore>("Refill/PrevalidateRefill", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<ValidateRefillResultInfo>> ValidateRefill(ValidateRefillSubmit info, Guid contactId)
+        {
+            return await this.SendPostAsync<ValidateRefillResultInfo>("Refill/ValidateRefill", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<int>> InsertPushTokens(PushTokenInfo info, Guid contactId)
+        {
+            return await this.SendPostAsync<int>("Refill/InsertPushTokens", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<ValidateRefillResultInfo>> ValidateRefillNew(ValidateRefillSubmit info, Guid contactId)
+        {
+            return await this.SendPostAsync<ValidateRefillResultInfo>("Refill/ValidateRefillNew", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<RefillResultInfo>> SubmitRefill(SubmitRefillInfo info, Guid contactId)
+        {
+            return await this.SendPostAsync<RefillResultInfo>("Refill/SubmitRefill", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<String>> SubmitTransfer(TransferInfo info, Guid contactId)
+        {
+            return await this.SendPostAsync<String>("Refill/SubmitTransfer", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<String>> PrevalidateTransfer(TransferInfo info, Guid contactId)
+        {
+            return await this.SendPostAsync<String>("Refill/PrevalidateTransfer", JsonConvert.SerializeObject(info), contactId);
+        }
+        public async Task<ApiResponse<String>> SubmitTransferWithImage(TransferInfoWithImage info, Guid contactId)
+        {
+            return await this.SendPostAsync<String>("Refill/SubmitTransferWithImage", JsonConvert.SerializeObject(info), contactId);
+        }
+
+        /// <summary>
+        /// Takes no contactId, so this request carries no contact-id header.
+        /// </summary>
+        public async Task<ApiResponse<string>> ParseBarcode(BarcodeInfo info)
+        {
+            return await this.SendPostAsync<String>("Refill/ParseBarcode", JsonConvert.SerializeObject(info));
+        }
+
+        /// <summary>
+        /// The anonymous object keeps the parameter's name, so 42 is posted as
+        /// {"iRequestBatchID":42}.
+        /// </summary>
+        public async Task<ApiResponse<int>> MedSyncPostLead(int iRequestBatchID)
+        {
+            return await SendPostAsync<int>("Refill/MedSyncPostLead", JsonConvert.SerializeObject(new { iRequestBatchID }));
+        }
+    }
+}
