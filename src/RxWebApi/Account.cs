@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TorvaNia.Base.Models;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using TorvaNia.Base.Models;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -12,6 +13,7 @@ namespace TorvaNia.RxWebApi
     public class RefillNameInfo
     {
         public String vcRequestName { get; set; }
+        public string nvcLastName { get; set; }
     }
 
     /// <summary>
@@ -26,6 +28,7 @@ namespace TorvaNia.RxWebApi
         public double fDistance { get; set; }
         public DateTime dtDOB { get; set; }
         public string vcRemNumber { get; set; }
+        public string vcRefillNumber { get; set; }
     }
 
     public class ValidateRefillSubmit
@@ -37,6 +40,21 @@ namespace TorvaNia.RxWebApi
         public double fLongitude { get; set; }
         public DateTime dtDOB { get; set; }
         public string vcRemNumber { get; set; }
+        public System.Guid idPatientToken { get; set; }
+        public int iSourceStoreID { get; set; }
+        public int iUseGenericContact { get; set; }
+        public int iTargetStoreID { get; set; }
+        public int iSourceApp { get; set; }
+        public List<RxSetInfo> RxNumbers { get; set; }
+
+        public ValidateRefillSubmit()
+        {
+            idPatientToken = System.Guid.Empty;
+            iTargetStoreID = 0;
+            iSourceApp = 1;
+            iUseGenericContact = 0;
+            RxNumbers = new List<RxSetInfo>();
+        }
     }
 
     /// <summary>
@@ -74,12 +92,17 @@ namespace TorvaNia.RxWebApi
         public bool wSuccess { get; set; }
         public RefillDetails[] DrugsAvailableForRefill { get; set; }
         public RefillDetails[] DrugsNotAvailableForRefill { get; set; }
+        public int iBatchID { get; set; }
+        public bool bIsInternalTransfer { get; set; }
+        public List<RxSetInfo> RxSet { get; set; }
     }
 
     public class PushTokenInfo
     {
         public int iType { get; set; }
         public string nvcToken { get; set; }
+        public int iBatchID { get; set; }
+        public List<PushToken> PushTokens { get; } = new List<PushToken>();
     }
 
     public class SubmitRefillInfo
@@ -87,12 +110,24 @@ namespace TorvaNia.RxWebApi
         public int iValidationTokenID { get; set; }
         public int iSubmitValue { get; set; }
         public int iLanguageID { get; set; }
+        public DateTime dtRefillDate { get; set; }
+        public int iUseGenericContact { get; set; }
+        public int iBatchID { get; set; }
+        public List<RxSetInfo> RxNumbers { get; set; }
+
+        public SubmitRefillInfo()
+        {
+            dtRefillDate = DateTime.UtcNow;
+            iUseGenericContact = 0;
+}
     }
 
     public class RefillResultInfo
     {
         public bool wSuccess { get; set; }
         public string ResultMessage { get; set; }
+        public List<RxSetInfo> RXResults;
+        public List<RefillSetting> Settings;
     }
 
     public class TransferInfo
@@ -108,6 +143,17 @@ namespace TorvaNia.RxWebApi
         /// </summary>
         public DateTime vcRxDOB { get; set; }
         public int iLanguageID { get; set; }
+        public int iDstStoreID { get; set; }
+        public string nvcFirstname { get; set; }
+        public string nvcLastname { get; set; }
+        public DateTime dtDateOfBirth { get; set; }
+        public string vcPatientPhone { get; set; }
+        public string vcStorePhone { get; set; }
+        public int iTransferFlags { get; set; }
+        public string vcRxNumber { get; set; }
+        public string vcTransferImageMimeType { get; set; }
+        public string vcTransferImageString { get; set; }
+        public bool bTransferAll { get; set; }
     }
 
     public class TransferInfoWithImage
@@ -119,11 +165,94 @@ namespace TorvaNia.RxWebApi
         /// Json.NET writes a byte[] as a base64 string, so this holds the raw image bytes.
         /// </summary>
         public byte[] imagebase64 { get; set; }
+        public int iDstStoreID { get; set; }
+        public string nvcFirstname { get; set; }
+        public string nvcLastname { get; set; }
+        public DateTime dtDateOfBirth { get; set; }
+        public string vcPatientPhone { get; set; }
+        public string vcStorePhone { get; set; }
+        public int iTransferFlags { get; set; }
+        public string vcTransferImageMimeType { get; set; }
+
+        public string vcTransferImageString { get; set; }
+
+        public string vcOriginatingRxNumber { get; set; }
+
+        public bool bTransferAll { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore] public byte[] bTransferImage { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public bool HasTransferImage => bTransferImage != null && bTransferImage.Length > 0;
     }
 
     public class BarcodeInfo
     {
         public string barcode { get; set; }
+        public string vcRefillNumber { get; set; }
+    }
+
+    public class ValidateRefillInfo
+    {
+        public int iStoreID { get; set; }
+        public string vcRefillNumber { get; set; }
+        public int iRxEntryMethod { get; set; }
+
+    }
+
+    public class RxSetInfo
+    {
+        public int iKeyID { get; set; }
+        public string vcRefillNumber { get; set; }
+        public int? iRxEntryMethod { get; set; }
+        public int? iDoctorAuthRequested { get; set; }
+        public int? iAutoRefillRequested { get; set; }
+        public string vcMetadata { get; set; }
+        public int? iIsRefillable { get; set; }
+        public int? mtmRXInfoResultCode { get; set; }
+        public int? mtmRXRefillResultCode { get; set; }
+        public int? isDoctorAuthAllowed { get; set; }
+        public int? isReadyAndWaiting { get; set; }
+        public int? isInProgress { get; set; }
+        public string lastName { get; set; }
+        public int? rxTransferAllowed { get; set; }
+        public int? iAutoFillActive { get; set; }
+        public string vcRXRefillDetail { get; set; }
+        public string vcRXRefillMessage { get; set; }
+        public string vcRXInfoDetail { get; set; }
+        public string vcRXInfoMessage { get; set; }
+        public string vcCompanyStoreID { get; set; }
+    }
+
+    public class PushToken
+    {
+        public string vcPlatform { get; set; }
+        public string vcToken { get; set; }
+    }
+
+    public class RefillInfo
+    {
+        public int iStoreID { get; set; }
+        public string vcRefillNumber { get; set; }
+        public string vcRefillDate { get; set; }
+        public string vcRefillTimeZone { get; set; }
+        public string vcMetadata { get; set; }
+        public int iDoctorAuthRequested { get; set; }
+    }
+
+    public class RefillSetting
+    {
+        public String vcKeyName;
+        public String vcStringValue;
+        public DateTime dtDateValue;
+        public float fNumericValue;
+        public int bIntValue;
+    }
+
+    public class RefillName
+    {
+        public string nvcFirstName { get; set; }
+        public string nvcLastName { get; set; }
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using Plugin.CurrentActivity;
 
 namespace TorvaNia.RxWebApi
 {

@@ -7,11 +7,11 @@ using Xamarin.Essentials;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.Views;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
-using RxTouch.Configs;
+using TorvaNia.Configs;
 using Newtonsoft.Json;
 
 

@@ -7,7 +7,7 @@ using TorvaNia.Base.Services;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
 using TorvaNia.Base.i18n;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Configs;
 using TorvaNia.Base.UIControls;
 using TorvaNia.Base.Views.Home;

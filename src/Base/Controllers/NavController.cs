@@ -1,6 +1,6 @@
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.Views.Home;
 using Xamarin.Forms;
 using System.Threading.Tasks;

@@ -4,7 +4,7 @@ using Plugin.Geolocator.Abstractions;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.Views;
 using TorvaNia.RxWebApi;
 using TorvaNia.RxWebApi.Mockup;

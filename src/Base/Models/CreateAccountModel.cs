@@ -2,7 +2,7 @@ using System;
 using Newtonsoft.Json;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.RxWebApi;
 
 namespace TorvaNia.Base.Models

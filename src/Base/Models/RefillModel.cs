@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.RxWebApi;
 
 using System.Threading.Tasks;
-using RxTouch.Configs;
+using TorvaNia.Configs;
 
 namespace TorvaNia.Base.Models
 {

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.RxWebApi;
 
 namespace TorvaNia.Base.Models

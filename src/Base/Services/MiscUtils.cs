@@ -1,7 +1,7 @@
 using System;
 using TorvaNia.Base.Controllers;
-using RxTouch.Configs;
-using Diagnostics;
+using TorvaNia.Configs;
+using static TorvaNia.Base.Services.Diagnostics;
 using Xamarin.Forms;
 
 namespace TorvaNia.Base.Services

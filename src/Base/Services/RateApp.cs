@@ -1,7 +1,7 @@
 using Plugin.StoreReview;
 using Xamarin.Forms;
 using TorvaNia.Base.UIControls;
-using RxTouch.Configs;
+using TorvaNia.Configs;
 
 namespace TorvaNia.Base.Services
 {

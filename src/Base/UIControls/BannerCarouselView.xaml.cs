@@ -6,7 +6,7 @@ using TorvaNia.Base.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TorvaNia.Base.ViewModels;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.Controllers;
 
 namespace TorvaNia.Base.UIControls

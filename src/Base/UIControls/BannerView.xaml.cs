@@ -1,6 +1,6 @@
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using System;
 using Xamarin.Forms;
 

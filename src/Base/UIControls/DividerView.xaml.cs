@@ -2,7 +2,7 @@ using System;
 
 using Xamarin.Forms;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 
 namespace TorvaNia.Base.UIControls {
     public partial class DividerView : ContentView {

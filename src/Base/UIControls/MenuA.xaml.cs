@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using TorvaNia.Base.Components;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.ViewModels;
 using Task = System.Threading.Tasks.Task;
 #if __IOS__

@@ -7,7 +7,7 @@ using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.UIControls;
 using TorvaNia.Base.ViewModels;
 using Xamarin.Forms;

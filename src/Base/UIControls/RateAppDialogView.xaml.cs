@@ -6,7 +6,6 @@ namespace TorvaNia.Base.UIControls
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("UIControls/RateAppDialogView.xaml")]
     public partial class RateAppDialogView : ContentView
     {
         /// <summary>

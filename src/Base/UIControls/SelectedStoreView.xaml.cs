@@ -1,6 +1,5 @@
 using System.Net.Http;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.WebService;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

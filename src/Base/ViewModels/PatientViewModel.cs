@@ -5,7 +5,7 @@ using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
-using RxTouch.Configs;
+using TorvaNia.Configs;
 
 namespace TorvaNia.Base.ViewModels
 {

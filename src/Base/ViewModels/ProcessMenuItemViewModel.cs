@@ -6,7 +6,7 @@ using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using TorvaNia.Base.Services;
-using RxTouch.Configs;
+using TorvaNia.Configs;
 
 
 

@@ -1,8 +1,8 @@
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
-using RxTouch.Configs;
+using static TorvaNia.Base.Services.Diagnostics;
+using TorvaNia.Configs;
 using System;
 using System.CodeDom.Compiler;
 using System.Threading.Tasks;

@@ -5,7 +5,7 @@ using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.UIControls;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

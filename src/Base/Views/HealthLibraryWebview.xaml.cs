@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.UIControls;
 using TorvaNia.RxWebApi;
 using Xamarin.Essentials;

@@ -12,7 +12,7 @@ using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.UIControls;
 using TorvaNia.RxWebApi;
-using RxTouch.Configs;
+using TorvaNia.Configs;
 
 namespace TorvaNia.Base.Views
 {

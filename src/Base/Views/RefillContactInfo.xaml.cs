@@ -8,7 +8,6 @@ using TorvaNia.Base.Models;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 
-using static TorvaNia.Base.Controllers.UserController;
 using TorvaNia.Base.UIControls;
 
 namespace TorvaNia.Base.Views

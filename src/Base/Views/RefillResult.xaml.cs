@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.Controllers;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.RxWebApi;
 using TorvaNia.Base.Models;
 

@@ -7,12 +7,11 @@ using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.UIControls;
-using RxTouch.Configs;
+using TorvaNia.Configs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorvaNia.Base.Services.Http;
 using System.Linq;
 
 namespace TorvaNia.Base.Views

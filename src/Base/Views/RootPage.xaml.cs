@@ -1,12 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorvaNia.Base.Constants;
-using TorvaNia.Base.Extensions;
-using TorvaNia.Base.Helpers;
-using TorvaNia.Base.Http;
-using TorvaNia.Base.Interfaces;
 using TorvaNia.Base.Models;
-using TorvaNia.Base.Models.Authentication;
 using TorvaNia.Base.UIControls;
 
 namespace TorvaNia.Base.Views

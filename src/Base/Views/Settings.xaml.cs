@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 
 namespace TorvaNia.Base.Views
 {

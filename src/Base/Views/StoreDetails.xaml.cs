@@ -1,7 +1,7 @@
 using System;
 using TorvaNia.Base;
 using TorvaNia.Base.Controllers;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Maps;

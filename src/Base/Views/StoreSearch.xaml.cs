@@ -3,7 +3,6 @@ using TorvaNia.RxWebApi;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
-using TorvaNia.Base.Models.Settings.Subsettings;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.UIControls;
 using System.Threading.Tasks;

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using TorvaNia.Base.i18n;
-using TorvaNia.Base.Models.Account;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
 

@@ -5,16 +5,9 @@ using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Views.Dialog;
-using RxTouchBridge;
-using RxTouchBridge.Datastore.Input;
-using RxTouchBridge.Utils;
-using RxTouchBridge.Datastore.Responses;
 using TorvaNia.RxWebApi;
-using TorvaNia.RxWebApi.Utils;
 using TorvaNia.Base.UIControls;
 using Xamarin.Forms;
-using TorvaNia.Base.Views.Sections;
 using System.IO;
 
 namespace TorvaNia.Base.Views

@@ -1,6 +1,5 @@
 using System;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Mocks;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Models;
 using Xamarin.Forms;

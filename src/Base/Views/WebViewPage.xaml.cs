@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.Controllers;
 using Xamarin.Forms.Xaml;
-using TorvaNia.Base.Interfaces;
 using Xamarin.Forms;
 
 namespace TorvaNia.Base.Views

@@ -4,12 +4,11 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using TorvaNia.Base.Interfaces;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.UIControls;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 
 
 namespace TorvaNia.Base.Views.Home

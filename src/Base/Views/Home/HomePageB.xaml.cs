@@ -4,7 +4,7 @@ using System;
 using System.Threading.Tasks;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.UIControls;
-using TorvaNia.Base.Services.Diagnostics;
+using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
