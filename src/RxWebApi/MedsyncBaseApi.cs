@@ -14,9 +14,9 @@ namespace TorvaNia.RxWebApi
     {
         public HttpClient HttpClient {get;set;}
 
-        public async Task<ApiResponse<BrandModel>> GetBrand(BrandInfo info)
+        public async Task<ApiResponse<CompanyInfo>> GetBrand(BrandInfo info)
         {
-            return await SendPostAsync<BrandModel>("Contact/GetBrand", JsonConvert.SerializeObject(info));
+            return await SendPostAsync<CompanyInfo>("Contact/GetBrand", JsonConvert.SerializeObject(info));
         }
 
         public async Task<ApiResponse<CompanyStore[]>> GetStores(StoreLookupInfo info)

@@ -887,14 +887,14 @@ namespace TorvaNia.Base.Controllers
             };
             refillModel.IsFinishedContact = true;
 
-            // Each refill becomes an imported Rx number tied to its own facility.
+            // Each refill becomes an Rx number selected from the profile, tied to its own facility.
             refillModel.RxNumbers = new List<RxNumberInfo>();
             foreach (var refill in refills)
             {
                 refillModel.RxNumbers.Add(new RxNumberInfo()
                 {
                     RxNumber = refill.rxNum,
-                    RxEntryMethod = (int)RxNumberInfo.EntryMethods.Import,
+                    RxEntryMethod = (int)RxEntryMethod.SelectedFromProfile,
                     vcCompanyStoreID = refill.facilityID
                 });
             }

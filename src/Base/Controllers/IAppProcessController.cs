@@ -60,4 +60,12 @@ namespace TorvaNia.Base.Controllers
         StoreMap,
         StoreDetails
     }
+
+    /// <summary>
+    /// Pages of the settings flow that SettingsController opens.
+    /// </summary>
+    public enum SettingsPages
+    {
+        SMSLink
+    }
 }

@@ -217,7 +217,7 @@ namespace TorvaNia.Base.Controllers
 		{
 			var response = await WebApi.Refill.MedSyncPostLead(iRequestBatchID);
 			// On success the server's message text is returned, not its data.
-			if (response.error) throw new UserException("Invalid Rx Number!", response.errorMessage) { TextAlignment = TextAlignment.Start };
+			if (response.error) throw new UserException("Invalid Rx Number!", response.errorMessage) { TextAlignment = -1 };
 			else return response.errorMessage;
 		}
 
@@ -226,7 +226,7 @@ namespace TorvaNia.Base.Controllers
 			var info = new BarcodeInfo();
 			info.vcRefillNumber = num;
 			var response = await WebApi.Refill.ParseBarcode(info);
-			if (response.error) throw new UserException("Invalid Rx Number!", response.errorMessage) { TextAlignment = TextAlignment.Start };
+			if (response.error) throw new UserException("Invalid Rx Number!", response.errorMessage) { TextAlignment = -1 };
 			else return response.data;
 		}
 
@@ -243,7 +243,7 @@ namespace TorvaNia.Base.Controllers
 			{
 				info.vcRefillNumber = data.RxNumbers[num].RxNumber;
 				var response = await WebApi.Refill.ParseBarcode(info);
-				if (response.error) throw new UserException("Invalid Rx Number!", response.errorMessage) { TextAlignment = TextAlignment.Start };
+				if (response.error) throw new UserException("Invalid Rx Number!", response.errorMessage) { TextAlignment = -1 };
 				else
 				{
 					data.RxNumbers[num].RxNumber = response.data;

@@ -1,4 +1,5 @@
 using TorvaNia.Base.Controllers;
+using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
 using static TorvaNia.Base.Services.Diagnostics;
 using System;

@@ -8,6 +8,7 @@ using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
 using static TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.Base.ViewModels;
+using Xamarin.Forms;
 using Task = System.Threading.Tasks.Task;
 #if __IOS__
 using View = Xamarin.Forms.View;

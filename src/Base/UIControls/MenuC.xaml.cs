@@ -227,7 +227,7 @@ namespace TorvaNia.Base.UIControls
                 // differ, so the banner does not run straight into the first item.
                 if ((Color)Application.Current.Resources["MenuCBannerBackgroundColor"] != (Color)Application.Current.Resources["MenuCGroupBackgroundColor"])
                 {
-                    content.Children.Add(GetMenuGroupView(null));
+                    content.Children.Add(GetMenuGroupView(default));
                 }
             }
             for (int i = 0; i < items.Count; i++)
