@@ -7,11 +7,6 @@ namespace TorvaNia.Base.UIControls
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PrescriptionHistoryItem : ContentView
 	{
-		public PrescriptionHistoryItem ()
-		{
-			InitializeComponent ();
-		}
-
 		private void InitializeComponent ()
 		{
 			var drugNameConverter = new DrugNameConverter ();

@@ -16,6 +16,11 @@ namespace TorvaNia.Base.UIControls
             BindableProperty.Create (nameof(Prescription), typeof(PatientProfileHistory),
                 typeof(PatientProfileHistory), new PatientProfileHistory ());
 
+        /// <summary>
+        /// This view itself, as x:Name="this" would declare it; set by InitializeComponent.
+        /// </summary>
+        private PrescriptionHistoryItem @this;
+
         public PrescriptionHistoryItem ()
         {
             InitializeComponent ();

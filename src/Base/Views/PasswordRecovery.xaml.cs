@@ -72,7 +72,7 @@ namespace TorvaNia.Base.Views
                 // without throwing.
                 var result = await AccountController.SubmitPasswordReset(this.UserName.Text, this.Email.Text, this.LastName.Text, phone, this.ZipCode.Text, this.Password.Text);
                 await ShowAlertAsync(AppResources.Get("RecoverPassword_AlertTitle"), AppResources.Get("RecoverPassword_Success"));
-                NavController.SwitchPage(await AccountController.Validate(false), animated: true);
+                NavController.SwitchPage(await AccountController.Validate(false), true);
             }, AppResources.Get("RecoverPassword_AlertTitle"), false);
         }
 
@@ -80,7 +80,7 @@ namespace TorvaNia.Base.Views
         {
             await ShowActivityIndicator(async () =>
             {
-                NavController.SwitchPage(await AccountController.Validate(false), animated: false);
+                NavController.SwitchPage(await AccountController.Validate(false), false);
             });
         }
 
@@ -88,7 +88,7 @@ namespace TorvaNia.Base.Views
         {
             await ShowActivityIndicator(async () =>
             {
-                NavController.SwitchPage(await AccountController.Validate(false), animated: false);
+                NavController.SwitchPage(await AccountController.Validate(false), false);
             });
             // Returning true marks the back action as handled, so navigation goes only through
             // SwitchPage.

@@ -277,7 +277,7 @@ namespace TorvaNia.Base.Views
                     }
                     else
                     {
-                        NavController.SwitchPage(await AccountController.StartBatchRefill(refillBatch, Patient), true, 1);
+                        NavController.SwitchPage(await AccountController.StartBatchRefill(refillBatch, Patient, false), true, 1);
                     }
                 }
             }, AppResources.Get("Prescriptions_AlertTitle"), false);

@@ -1,5 +1,4 @@
 using System;
-using TorvaNia.Base.Data;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
 using Xamarin.Forms;
@@ -8,6 +7,9 @@ using Xamarin.Forms.Xaml;
 namespace TorvaNia.Base.Views {
 	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class RefillReview : BasePage {
+		private StackLayout InfoView;
+		private StackLayout ButtonsView;
+
 		/// <summary>
 		/// Builds the page in code and must assign InfoView, ButtonsView and MainContent, which the
 		/// base page uses.

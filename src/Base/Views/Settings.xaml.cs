@@ -188,7 +188,7 @@ namespace TorvaNia.Base.Views
                     {
                         // InvalidUserToken error
                         await ShowAlertAsync("Session timed out.", "Please log back in.", null, TextAlignment.Center);
-                        NavController.SwitchPage(AccountController.Logout(App: true), true);
+                        NavController.SwitchPage(AccountController.Logout(true), true);
                         return;
                     }
 

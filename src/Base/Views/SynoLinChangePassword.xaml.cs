@@ -73,7 +73,7 @@ namespace TorvaNia.Base.Views
             await ShowActivityIndicator(async () =>
             {
                 var nextPage = await AccountController.Validate(false);
-                NavController.SwitchPage(nextPage, animate: false);
+                NavController.SwitchPage(nextPage, false);
             }, null, false);
         }
 
@@ -84,7 +84,7 @@ namespace TorvaNia.Base.Views
                 // Back goes to the page chosen by account validation, and returning true marks the
                 // back action as handled.
                 var nextPage = await AccountController.Validate(false);
-                NavController.SwitchPage(nextPage, animate: false);
+                NavController.SwitchPage(nextPage, false);
             }, null, false);
 
             return true;

@@ -44,7 +44,7 @@ namespace TorvaNia.Base.Views {
 				await ShowAlertAsync(AppResources.Get("SynoLin_RecoverUsername_AlertTitle"), AppResources.Get("SynoLin_RecoverUsername_Success"));
 
 				//Redirect
-				BasePage iPage = await AccountController.Validate(false);
+				var iPage = await AccountController.Validate(false);
 				// Unlike cancel and back, this call passes true to SwitchPage after a successful
 				// request.
 				NavController.SwitchPage(iPage, true);
@@ -54,7 +54,7 @@ namespace TorvaNia.Base.Views {
 		// Cancel Button Touched
 		async void Cancel_Clicked(object sender, EventArgs e) {
 			await ShowActivityIndicator(async () => {
-				BasePage iPage = await AccountController.Validate(false);
+				var iPage = await AccountController.Validate(false);
 				NavController.SwitchPage(iPage);
 			});
 		}
@@ -62,7 +62,7 @@ namespace TorvaNia.Base.Views {
 		// Back action
 		protected override async Task<bool> OnBackActionAsync() {
 			await ShowActivityIndicator(async () => {
-				BasePage iPage = await AccountController.Validate(false);
+				var iPage = await AccountController.Validate(false);
 				NavController.SwitchPage(iPage);
 			});
 
