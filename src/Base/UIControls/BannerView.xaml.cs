@@ -1,7 +1,6 @@
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.i18n;
 using static TorvaNia.Base.Services.Diagnostics;
 using System;
 using Xamarin.Forms;

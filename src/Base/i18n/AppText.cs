@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -22,7 +21,7 @@ namespace TorvaNia.Base.i18n
         /// </summary>
         public string DisplayVersion
         {
-            get { return $"{Get("Settings_Version")} {typeof(AppText).GetTypeInfo().Assembly.GetName().Version.ToString(3)}"; }
+            get { return $"{Get("Settings_Version")} {TorvaNia.Configs.AppConfigs.BrandInfo.vcAppVersion}"; }
         }
 
         /// <summary>
