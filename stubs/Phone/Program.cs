@@ -1,0 +1,28 @@
+// The phone stand-in: the program's start. It starts the phone from its environment settings and
+// runs the screen commands read from standard input, one a line, printing the screen after each.
+using System;
+
+namespace TorvaNia.PhoneHost
+{
+    internal static class Program
+    {
+        private static void Main()
+        {
+            var phone = Phone.FromEnvironment();
+            Console.WriteLine($"phone: data {phone.DataFolder}; commands: tap N, type N text, pick N choice, back, answer <button>, file <path>, cancel, location <lat> <lng>, screen, quit");
+            phone.Start();
+            Console.Write(phone.Do("screen"));
+            // The end of the input leaves the app as `quit` does.
+            string line = "";
+            while (!line.Equals("quit", StringComparison.OrdinalIgnoreCase))
+            {
+                line = Console.ReadLine()?.Trim() ?? "quit";
+                if (line.Length > 0)
+                {
+                    Console.WriteLine("> " + line);
+                    Console.Write(phone.Do(line));
+                }
+            }
+        }
+    }
+}
