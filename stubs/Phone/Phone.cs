@@ -120,9 +120,13 @@ namespace TorvaNia.PhoneHost
                 {
                     error = Run(verb, words, rest);
                 }
-                catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+                catch (ArgumentException e)
                 {
                     error = e.Message;
+                }
+                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+                {
+                    error = "commands: tap N, type N text, pick N choice, back, answer <button>, file <path>, cancel, location <lat> <lng>, screen, quit";
                 }
             }, null);
             loop.RunUntilIdle(Quiet, Cap);
@@ -223,7 +227,7 @@ namespace TorvaNia.PhoneHost
         /// Shows a prompt line on the screen and waits for `file path` or `answer x` (the answer)
         /// or `cancel` (null). The device stand-ins ask through this.
         /// </summary>
-        public Task<string> Ask(string prompt)
+        internal Task<string> Ask(string prompt)
         {
             var answer = new TaskCompletionSource<string>();
             loop.Post(_ =>
@@ -238,7 +242,7 @@ namespace TorvaNia.PhoneHost
         /// <summary>
         /// Prints a line on the screen, above the page, with the next command's output.
         /// </summary>
-        public void Print(string line)
+        internal void Print(string line)
         {
             lock (printed)
             {

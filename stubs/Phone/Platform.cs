@@ -91,7 +91,7 @@ namespace TorvaNia.PhoneHost
         /// </summary>
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("The phone stand-in keeps no isolated storage.");
 
-        public void OpenUriAction(Uri uri) => print("[open] " + uri);
+        public void OpenUriAction(Uri uri) => print("[open] " + uri.OriginalString);
 
         public void QuitApplication() => print("[quit]");
 
