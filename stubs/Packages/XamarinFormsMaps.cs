@@ -113,6 +113,18 @@ namespace Xamarin.Forms.Maps
         {
             return new Distance(miles * MetersPerMile);
         }
+
+        /// <summary>
+        /// The great-circle distance between two positions.
+        /// </summary>
+        public static Distance BetweenPositions(Position a, Position b)
+        {
+            double ToRadians(double degrees) => degrees * Math.PI / 180;
+            double dLat = ToRadians(b.Latitude - a.Latitude);
+            double dLng = ToRadians(b.Longitude - a.Longitude);
+            double h = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(ToRadians(a.Latitude)) * Math.Cos(ToRadians(b.Latitude)) * Math.Pow(Math.Sin(dLng / 2), 2);
+            return new Distance(2 * 6371000 * Math.Asin(Math.Sqrt(h)));
+        }
     }
 
     /// <summary>
