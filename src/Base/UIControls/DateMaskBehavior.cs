@@ -79,7 +79,7 @@ namespace TorvaNia.Base.UIControls
 
             if (currentText.Length > _mask.Length)
             {
-                entry.Text = currentText.Remove(currentText.Length - 1);
+                currentText = currentText.Remove(currentText.Length - 1);
             }
 
             // Assigning Text raises TextChanged again when the value differs, so formatted text
@@ -142,7 +142,7 @@ namespace TorvaNia.Base.UIControls
                 parsedDateText[2] = parsedDateText[2].Remove(4, 1);
             }
 
-            return string.Join(_specialChar, parsedDateText);
+            return string.Join(_specialChar.ToString(), parsedDateText);
         }
     }
 }

@@ -7,6 +7,7 @@ using TorvaNia.Base.Services;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.UIControls;
+using CheckBox = TorvaNia.Base.UIControls.CheckBox;
 using TorvaNia.Base.i18n;
 
 namespace TorvaNia.Base.Views
