@@ -5,6 +5,7 @@ using static TorvaNia.Base.Services.Diagnostics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace TorvaNia
 {
     public partial class App : Application

@@ -23,7 +23,7 @@ namespace TorvaNia.Base.UIControls
         }
 
         /// <summary>
-        /// Raised whenever Checked changes, by a tap, a binding or code.
+        /// Raised when a tap changes Checked; code and bindings that set Checked don't raise it.
         /// </summary>
         public event EventHandler ValueChanged;
 
@@ -39,7 +39,11 @@ namespace TorvaNia.Base.UIControls
             };
 
             var tap = new TapGestureRecognizer();
-            tap.Tapped += (s, e) => Checked = !Checked;
+            tap.Tapped += (s, e) =>
+            {
+                Checked = !Checked;
+                ValueChanged?.Invoke(this, EventArgs.Empty);
+            };
             GestureRecognizers.Add(tap);
 
             Content = CheckImage;
@@ -48,7 +52,6 @@ namespace TorvaNia.Base.UIControls
         private void OnCheckedChanged()
         {
             CheckImage.Source = Checked ? Images.CheckboxOn : Images.CheckboxOff;
-            ValueChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

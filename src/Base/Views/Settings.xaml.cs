@@ -97,7 +97,7 @@ namespace TorvaNia.Base.Views
             }
 
             // Checkbox states are assigned after InitializeComponent because the named controls do
-            // not exist before it; assigning Checked may raise the ValueChanged handlers.
+            // not exist before it; assigning Checked does not raise the ValueChanged handlers.
             ReceivePush.Checked = PushHandler.PushNotificationsEnabled;
             ReceiveSMS.Checked = SMSEnabled;
             EnableFingerprint.Checked = SessionSettings.UseFingerPrint;            
