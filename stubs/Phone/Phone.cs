@@ -72,6 +72,7 @@ namespace TorvaNia.PhoneHost
             Directory.CreateDirectory(DataFolder);
             // The app saves downloaded images in the Personal folder, which is HOME here.
             Environment.SetEnvironmentVariable("HOME", DataFolder);
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
             loop = new MainLoop { AfterWork = ShowCurrentPage, OnCrash = e => Print("[crash] " + e) };
             Device.PlatformServices = new PlatformServices(loop, Print);
             Device.Info = new PhoneDeviceInfo();
@@ -87,6 +88,10 @@ namespace TorvaNia.PhoneHost
             WebApi.StagingUrl = AppConfigs.StagingUrl;
             WebApi.DebugUrl = AppConfigs.DebugUrl;
             WebApi.ProductionLevel = AppConfigs.ProductionLevel;
+            // The app's own console lines go to console.log, so the screen shows only the phone.
+            var console = File.AppendText(Path.Combine(DataFolder, "console.log"));
+            console.AutoFlush = true;
+            Console.SetOut(TextWriter.Synchronized(console));
             var analytics = new PhoneAnalytics(DataFolder);
             DependencyService.RegisterSingleton<IWebApi>(new WebApi());
             DependencyService.RegisterSingleton<IAnalytics>(analytics);
@@ -124,7 +129,7 @@ namespace TorvaNia.PhoneHost
                 {
                     error = e.Message;
                 }
-                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+                catch (Exception e) when (e is System.FormatException || e is IndexOutOfRangeException)
                 {
                     error = "commands: tap N, type N text, pick N choice, back, answer <button>, file <path>, cancel, location <lat> <lng>, screen, quit";
                 }

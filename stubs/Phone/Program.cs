@@ -9,9 +9,11 @@ namespace TorvaNia.PhoneHost
         private static void Main()
         {
             var phone = Phone.FromEnvironment();
-            Console.WriteLine($"phone: data {phone.DataFolder}; commands: tap N, type N text, pick N choice, back, answer <button>, file <path>, cancel, location <lat> <lng>, screen, quit");
+            // The phone sends the app's console lines to its log; the screen keeps standard output.
+            var screen = Console.Out;
+            screen.WriteLine($"phone: data {phone.DataFolder}; commands: tap N, type N text, pick N choice, back, answer <button>, file <path>, cancel, location <lat> <lng>, screen, quit");
             phone.Start();
-            Console.Write(phone.Do("screen"));
+            screen.Write(phone.Do("screen"));
             // The end of the input leaves the app as `quit` does.
             string line = "";
             while (!line.Equals("quit", StringComparison.OrdinalIgnoreCase))
@@ -19,8 +21,8 @@ namespace TorvaNia.PhoneHost
                 line = Console.ReadLine()?.Trim() ?? "quit";
                 if (line.Length > 0)
                 {
-                    Console.WriteLine("> " + line);
-                    Console.Write(phone.Do(line));
+                    screen.WriteLine("> " + line);
+                    screen.Write(phone.Do(line));
                 }
             }
         }
