@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using TorvaNia.RxWebApi;
@@ -35,9 +36,9 @@ namespace TorvaNia.Tests
         }
 
         [Fact]
-        public void AServerErrorKeepsItsStatusAndBodyInTheReply()
+        public async Task AServerErrorKeepsItsStatusAndBodyInTheReply()
         {
-            var reply = Features("/status/", http => { http.Response.StatusCode = 500; return http.Response.WriteAsync("database down"); });
+            var reply = await Features("/status/", http => { http.Response.StatusCode = 500; return http.Response.WriteAsync("database down"); });
 
             Assert.True(reply.error);
             Assert.Equal(500, reply.errorCode);
@@ -45,25 +46,25 @@ namespace TorvaNia.Tests
         }
 
         [Fact]
-        public void AReplyThatIsNotJsonIsAnInvalidServerResponse()
+        public async Task AReplyThatIsNotJsonIsAnInvalidServerResponse()
         {
-            var reply = Features("/text/", http => http.Response.WriteAsync("<html>maintenance</html>"));
+            var reply = await Features("/text/", http => http.Response.WriteAsync("<html>maintenance</html>"));
 
             Assert.True(reply.error);
             Assert.Equal("Internal Error: Invalid Server Response!", reply.errorMessage);
         }
 
         [Fact]
-        public void AServerThatDoesNotAnswerIsANetworkError()
+        public async Task AServerThatDoesNotAnswerIsANetworkError()
         {
             var port = new TcpListener(IPAddress.Loopback, 0);
             port.Start();
             string url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/api/";
             port.Stop();
 
-            var reply = new Company(url, new HttpClient()).GetFeatures().Result;
+            var reply = await new Company(url, new HttpClient()).GetFeatures();
             Xamarin.Essentials.Connectivity.IsOffline = true;
-            var offline = new Company(url, new HttpClient()).GetFeatures().Result;
+            var offline = await new Company(url, new HttpClient()).GetFeatures();
             Xamarin.Essentials.Connectivity.IsOffline = false;
 
             Assert.True(reply.error);
@@ -74,19 +75,19 @@ namespace TorvaNia.Tests
         /// <summary>
         /// Company/GetFeatures against a server whose only route answers as the handler says.
         /// </summary>
-        static ApiResponse<string> Features(string prefix, RequestDelegate handler)
+        static async Task<ApiResponse<string>> Features(string prefix, RequestDelegate handler)
         {
             var server = WebApplication.Create();
             server.Urls.Add("http://127.0.0.1:0");
             server.MapPost(prefix + "Company/GetFeatures", handler);
-            server.StartAsync().Wait();
+            await server.StartAsync();
             try
             {
-                return new Company(server.Urls.First() + prefix, new HttpClient()).GetFeatures().Result;
+                return await new Company(server.Urls.First() + prefix, new HttpClient()).GetFeatures();
             }
             finally
             {
-                server.StopAsync().Wait();
+                await server.StopAsync();
             }
         }
 
