@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Xamarin.Forms;
+using Xamarin.Forms.Maps;
 
 namespace TorvaNia.PhoneHost
 {
@@ -14,8 +15,8 @@ namespace TorvaNia.PhoneHost
     internal sealed class TextScreen
     {
         /// <summary>
-        /// A numbered line's element: a view, a list row (List and Row) or a row's context
-        /// action (Action).
+        /// A numbered line's element: a view, a map pin, a list row (List and Row) or a row's
+        /// context action (Action).
         /// </summary>
         private sealed class Item
         {
@@ -95,6 +96,13 @@ namespace TorvaNia.PhoneHost
                     }
                 }
             }
+            if (element is Map map)
+            {
+                foreach (var pin in map.Pins)
+                {
+                    Add(new Item { Element = pin }, $"    pin: {pin.Label}{(string.IsNullOrEmpty(pin.Address) ? "" : " | " + pin.Address)} (tap)");
+                }
+            }
         }
 
         private void Add(Item item, string line)
@@ -124,6 +132,8 @@ namespace TorvaNia.PhoneHost
                     return image.Source == null ? null : "image " + Source(image.Source);
                 case ActivityIndicator busy:
                     return busy.IsRunning ? "(busy)" : null;
+                case Map map:
+                    return map.VisibleRegion == null ? "map" : $"map around {map.VisibleRegion.Center.Latitude:0.####}, {map.VisibleRegion.Center.Longitude:0.####}, {map.VisibleRegion.Radius.Miles:0.#} mi";
             }
             // The app's own check boxes hold their state in a bool Checked property.
             var checkedProperty = element.GetType().GetProperty("Checked", typeof(bool));
@@ -142,7 +152,7 @@ namespace TorvaNia.PhoneHost
             string name = AutomationProperties.GetName(element);
             if (!string.IsNullOrEmpty(name))
             {
-                return name;
+                return name.Replace("\n", " ");
             }
             var texts = new List<string>();
             Collect(element, texts);
@@ -179,8 +189,8 @@ namespace TorvaNia.PhoneHost
         }
 
         /// <summary>
-        /// A finger on line n: clicks a button, taps a row, a context action or a tap area,
-        /// flips a switch or a check box.
+        /// A finger on line n: clicks a button, taps a row, a context action, a map pin or a tap
+        /// area, flips a switch or a check box.
         /// </summary>
         public string Tap(int n)
         {
@@ -196,6 +206,11 @@ namespace TorvaNia.PhoneHost
                 return null;
             }
             var element = item.Element;
+            if (element is Pin pin)
+            {
+                pin.SendMarkerClick();
+                return null;
+            }
             if (element is VisualElement visual && !visual.IsEnabled)
             {
                 return $"{n} is disabled";
