@@ -97,6 +97,8 @@ namespace TorvaNia.Configs
             {
                 Analytics.LogException(e);
                 HomeController.SetStartupError(e);
+                // The home page and menus read the brand: without one they show the built-in processes.
+                HomeController.CompanyInfo = HomeController.CompanyInfo ?? new CompanyInfo();
             }
         }
     }

@@ -1,6 +1,6 @@
 // The phone stand-in: wires the device hooks of the package stand-ins (stubs/Packages) to the
-// phone — camera, barcode scanner view, location, fingerprint — and points their files at the
-// phone's data folder.
+// phone — camera, barcode scanner view, location, fingerprint, store page — and points their
+// files at the phone's data folder.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -9,6 +9,7 @@ using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using Plugin.Media;
 using Plugin.Settings;
+using Plugin.StoreReview;
 using Xamarin.Essentials;
 using ZXing.Net.Mobile.Forms;
 
@@ -41,6 +42,7 @@ namespace TorvaNia.PhoneHost
                 return file;
             };
             CrossFingerprint.AskYesNo = async reason => (await phone.Ask($"fingerprint: {reason} (answer yes or no)"))?.ToLowerInvariant() == "yes";
+            StoreReviewImplementation.OpenPage = page => Xamarin.Forms.Device.OpenUri(new Uri(page));
         }
 
         /// <summary>
