@@ -78,6 +78,7 @@ namespace TorvaNia.Tests
             {
                 ProcessControllerFactory.Init();
                 HomeController.ImportSettings(Brand(
+                    Flag("enableRichPush", 0),
                     Text("customAppProcesses", "[{\"Title\":\"Coupons\",\"HomeGroup\":\"Shop\",\"DrawerGroup\":\"Shop\",\"ActionType\":2,\"URL\":\"https://acme.example/coupons\"}]"),
                     Text("customProcessOverride", "[{\"Title\":\"Refill\",\"HomeGroup\":\"Store\",\"DrawerGroup\":\"Pharmacy\",\"ActionType\":1,\"Controller\":\"RefillController\",\"CustomLabel\":\"Refill now\"}]"),
                     Text("homePageGroups", "[\"Store\",\"Shop\"]"),
@@ -105,7 +106,12 @@ namespace TorvaNia.Tests
             try
             {
                 app.Server.Features = (int)(FeatureMask.Grocery | FeatureMask.Offers);
-                app.Run(() => { ProcessControllerFactory.Init(); _ = Features.Initialize(); });
+                app.Run(() =>
+                {
+                    ProcessControllerFactory.Init();
+                    ProcessControllerFactory.SetHomePageGroups(new[] { "Pharmacy", "Store", "Shop", "Health" });
+                    _ = Features.Initialize();
+                });
                 app.Do("screen");
 
                 var titles = HomeController.GetHomeMenuItems().Select(p => p.Title).ToList();
