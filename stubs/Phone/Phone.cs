@@ -77,6 +77,11 @@ namespace TorvaNia.PhoneHost
             Device.PlatformServices = new PlatformServices(loop, Print);
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
+            // A phone has eight cores, so its thread pool starts with eight threads: the app
+            // blocks pool threads while a dialog waits for its answer and while the profile timer
+            // runs, and on a two-core host the pool would be slow to grow.
+            System.Threading.ThreadPool.GetMinThreads(out _, out int io);
+            System.Threading.ThreadPool.SetMinThreads(Math.Max(8, Environment.ProcessorCount), io);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
             DependencyService.RegisterSingleton<IDeserializer>(new PropertiesFile(DataFolder));
             MessagingCenter.Subscribe<Page, AlertArguments>(alertSubscriber, Page.AlertSignalName, (page, args) => alert = args);
