@@ -77,6 +77,8 @@ namespace TorvaNia.PhoneHost
             Device.PlatformServices = new PlatformServices(loop, Print);
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
+            // The phone's locale is the app's (en-US), whatever the host's is.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             // A phone has eight cores, so its thread pool starts with eight threads: the app
             // blocks pool threads while a dialog waits for its answer and while the profile timer
             // runs, and on a two-core host the pool would be slow to grow.

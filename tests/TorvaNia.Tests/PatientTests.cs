@@ -237,30 +237,21 @@ namespace TorvaNia.Tests
         [Fact]
         public void ConvertersFormatPrescriptionsInThePhonesCulture()
         {
-            var culture = CultureInfo.CurrentCulture;
-            try
+            var texts = app.Run(() =>
             {
-                var texts = app.Run(() =>
+                var p = new PatientProfile { drugName = " Lisinopril ", expires = new DateTime(2027, 7, 2), refillsRemaining = "3" };
+                var sold = new PatientProfileHistory { lastSold = new DateTime(2026, 11, 13), patientPay = "12.5", isAutofill = 1 };
+                var none = new PatientProfileHistory { lastSold = DateTime.MinValue, patientPay = "", isAutofill = 2 };
+                return new[]
                 {
-                    CultureInfo.CurrentCulture = new CultureInfo("en-US");
-                    var p = new PatientProfile { drugName = " Lisinopril ", expires = new DateTime(2027, 7, 2), refillsRemaining = "3" };
-                    var sold = new PatientProfileHistory { lastSold = new DateTime(2026, 11, 13), patientPay = "12.5", isAutofill = 1 };
-                    var none = new PatientProfileHistory { lastSold = DateTime.MinValue, patientPay = "", isAutofill = 2 };
-                    return new[]
-                    {
-                        PrescriptionConverter.ConvertName(p), PrescriptionConverter.ConvertRx(p), PrescriptionConverter.ConvertExpires(p),
-                        PrescriptionConverter.ConvertExpires(p, true), PrescriptionConverter.ConvertRefills(p),
-                        PrescriptionHistoryConverter.ConvertSold(sold), PrescriptionHistoryConverter.ConvertPatientPay(sold),
-                        PrescriptionHistoryConverter.ConvertAutofill(sold), PrescriptionHistoryConverter.ConvertSold(none),
-                        PrescriptionHistoryConverter.ConvertPatientPay(none), PrescriptionHistoryConverter.ConvertAutofill(none)
-                    };
-                });
-                Assert.Equal(new[] { "Lisinopril", "", "7/2/2027", "Friday, July 2, 2027", "3", "11/13/2026", "$12.50", "Yes", "", "", "No" }, texts);
-            }
-            finally
-            {
-                app.Run(() => CultureInfo.CurrentCulture = culture);
-            }
+                    PrescriptionConverter.ConvertName(p), PrescriptionConverter.ConvertRx(p), PrescriptionConverter.ConvertExpires(p),
+                    PrescriptionConverter.ConvertExpires(p, true), PrescriptionConverter.ConvertRefills(p),
+                    PrescriptionHistoryConverter.ConvertSold(sold), PrescriptionHistoryConverter.ConvertPatientPay(sold),
+                    PrescriptionHistoryConverter.ConvertAutofill(sold), PrescriptionHistoryConverter.ConvertSold(none),
+                    PrescriptionHistoryConverter.ConvertPatientPay(none), PrescriptionHistoryConverter.ConvertAutofill(none)
+                };
+            });
+            Assert.Equal(new[] { "Lisinopril", "", "7/2/2027", "Friday, July 2, 2027", "3", "11/13/2026", "$12.50", "Yes", "", "", "No" }, texts);
         }
 
         [Fact]
