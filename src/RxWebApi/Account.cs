@@ -51,9 +51,9 @@ namespace TorvaNia.RxWebApi
                     return;
 
                 JObject js = JObject.Parse(acct.Metadata);
-                // A missing "metadata" property gives null here, so the foreach throws and the
-                // catch leaves the dictionary as it stands.
-                foreach (var x in (JObject)js["metadata"])
+                // Without a "metadata" property the object itself holds the keys: Login reads the
+                // same text as a flat object of strings.
+                foreach (var x in (JObject)(js["metadata"] ?? js))
                 {
                     acct.Settings.Add(x.Key.ToLower(), x.Value.ToObject<Object>());
                 }

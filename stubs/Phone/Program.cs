@@ -8,6 +8,8 @@ namespace TorvaNia.PhoneHost
     {
         private static void Main()
         {
+            // TORVANIA_SYNOLIN=1 runs the build configuration with the SynoLin account pages.
+            TorvaNia.Configs.AppConfigs.IsSynoLin = Environment.GetEnvironmentVariable("TORVANIA_SYNOLIN") == "1";
             var phone = Phone.FromEnvironment();
             // The phone sends the app's console lines to its log; the screen keeps standard output.
             var screen = Console.Out;
