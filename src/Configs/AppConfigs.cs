@@ -45,6 +45,14 @@ namespace TorvaNia.Configs
         public static bool EnableInternalTransfers = true;
         public static bool BarcodeScannerEnabled = true;
         public static bool IsUsingScandit = false;
+        /// <summary>
+        /// What IScannerRx.Initialize gives the Scandit scanner: the licence key, the symbologies
+        /// (Scandit codes) and their symbol counts. This build holds no Scandit licence, so the key
+        /// is empty and the Android scanner refuses to start.
+        /// </summary>
+        public static string ScanditAppKey = string.Empty;
+        public static int[] ScanditSymbologies = new int[0];
+        public static short[] ScanditSymbolCounts = new short[0];
 
         public static bool IsRateAppEnabled = true;
         public static int EventsUntilPromptMin = 3;

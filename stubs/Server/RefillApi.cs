@@ -143,7 +143,8 @@ namespace TorvaNia.Server
                     return Reply.Fail("Medication synchronization is not offered.");
                 if (!s.MedSyncLeads.Contains(id))
                     s.MedSyncLeads.Add(id);
-                return Reply.Ok(id, "A pharmacist will call you about synchronizing your refills.");
+                // The app shows the errorMessage of a successful reply (RefillController.MedSyncPostLead).
+                return Reply.Ok(id, errorMessage: "A pharmacist will call you about synchronizing your refills.");
             });
 
             // Needs the contact, a destination store with a pharmacy, the patient's name, date of

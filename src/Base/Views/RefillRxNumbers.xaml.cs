@@ -79,6 +79,9 @@ namespace TorvaNia.Base.Views
                     if (AppConfigs.IsUsingScandit)
                     {
                         IScannerRx client = DependencyService.Get<IScannerRx>(DependencyFetchTarget.GlobalInstance);
+                        // The scan screen (ScanRxActivity) reads the licence key and settings that
+                        // Initialize sets, so they are given before every start.
+                        client.Initialize(AppConfigs.ScanditAppKey, AppConfigs.ScanditSymbologies, AppConfigs.ScanditSymbolCounts);
                         client.ScanCompleted += OnScanCompleted;
                         client.StartScan(this, "BarcodeScanner_Title", "BarcodeScanner_Instruction");
                     }

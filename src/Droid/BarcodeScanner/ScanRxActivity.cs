@@ -249,8 +249,8 @@ namespace TorvaNia.Droid.BarcodeScanner
 
             RelativeLayout backView = new RelativeLayout(BaseContext);
             backView.SetPadding(ToPixel(20), 0, ToPixel(20), 0);
-            backView.SetValue(AutomationProperties.HelpTextProperty, "back button");
-            backView.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
+            backView.ContentDescription = "back button";
+            backView.ImportantForAccessibility = Android.Views.ImportantForAccessibility.Yes;
 
             RelativeLayout.LayoutParams backViewlblLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent);
             backViewlblLayoutParams.AddRule(LayoutRules.AlignParentLeft);
