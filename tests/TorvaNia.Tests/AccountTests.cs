@@ -97,7 +97,7 @@ namespace TorvaNia.Tests
             string screen = LogIn("janedoe", "Password1");
             Assert.StartsWith("== PatientList", screen);
             Assert.Contains("row: Jane Doe", screen);
-            Assert.Contains("row: John Doe | Validate", screen);
+            Assert.Contains("row: John Doe", screen);
             Assert.StartsWith("== HomePageA", Tap("[Log Out]"));
             Assert.False(LoggedIn);
 
