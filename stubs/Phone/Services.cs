@@ -7,6 +7,8 @@ using System.IO;
 using System.Threading.Tasks;
 using TorvaNia.Base.BarcodeScanner;
 using TorvaNia.Base.BarcodeScannerRx;
+using TorvaNia.Base.i18n;
+using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
@@ -85,27 +87,26 @@ namespace TorvaNia.PhoneHost
 
     /// <summary>
     /// IScannerRx: StartScan asks on the phone screen for a barcode image file and decodes it;
-    /// a cancel ends the scan as cancelled.
+    /// a cancel ends the scan as cancelled. Like the Android scanner, it refuses to start without
+    /// the licence key that Initialize gives.
     /// </summary>
     internal sealed class PhoneScannerRx : IScannerRx
     {
-        public string AppKey { get; private set; }
-
-        public int[] Symbologies { get; private set; }
-
-        public short[] LengthRange { get; private set; }
+        private string appKey;
 
         public event ScanCompletedDelegate ScanCompleted;
 
         public void Initialize(string appKey, int[] symbologies, short[] lengthRange)
         {
-            AppKey = appKey;
-            Symbologies = symbologies;
-            LengthRange = lengthRange;
+            this.appKey = appKey;
         }
 
         public async void StartScan(Page parentPage, string titleTextKey = "BarcodeScanner_Title", string bodyTextKey = "BarcodeScanner_Instruction")
         {
+            if (string.IsNullOrEmpty(appKey))
+            {
+                throw new UserException(AppResources.Get("Label_ErrorTitle"), AppResources.Get("Label_ErrorBarcdoeNotInit"));
+            }
             string barcode = await DeviceHooks.Scan();
             ScanCompleted?.Invoke(this, new ScannerResult(barcode, barcode == null));
         }

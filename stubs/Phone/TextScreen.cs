@@ -29,6 +29,9 @@ namespace TorvaNia.PhoneHost
         private readonly List<Item> items = new List<Item>();
         private readonly StringBuilder text = new StringBuilder();
 
+        // The lines an in-page alert or dialog covers: the page's own, while one shows.
+        private int covered;
+
         /// <summary>
         /// The page's type and title bar text, then its visible elements in tree order; the
         /// app's in-page alerts and dialogs come last.
@@ -41,6 +44,7 @@ namespace TorvaNia.PhoneHost
             string title = Find(page, e => e.GetType().GetProperty("TitleBarText")?.GetValue(e) as string) ?? page.Title;
             text.AppendLine($"== {page.GetType().Name}: {title}");
             Walk(page, dialogs, false);
+            covered = dialogs.Count > 0 ? items.Count : 0;
             foreach (var dialog in dialogs)
             {
                 text.AppendLine($"-- {dialog.GetType().Name} --");
@@ -305,6 +309,10 @@ namespace TorvaNia.PhoneHost
             if (n < 1 || n > items.Count)
             {
                 throw new ArgumentException($"there is no line {n}");
+            }
+            if (n <= covered)
+            {
+                throw new ArgumentException($"line {n} is under the alert");
             }
             return items[n - 1];
         }

@@ -33,8 +33,9 @@ namespace TorvaNia.Server
                 return Reply.Ok(new { PreferredTime = times.FirstOrDefault(), PickupTimes = times });
             });
 
-            // The app sends no brand code of its own, so the one seeded brand is the answer.
-            app.Post(s, "Company/GetBrand", c => Reply.Ok(s.Brand));
+            // The app posts its brand code (vcBrandCode); a code other than the seeded brand's is refused.
+            app.Post(s, "Company/GetBrand", c =>
+                c.S("vcBrandCode") == (string)s.Brand?["vcBrandCode"] ? Reply.Ok(s.Brand) : Reply.Fail("Unknown brand code."));
 
             app.Post(s, "Company/GetFeatures", c => Reply.Ok(s.Features.ToString(CultureInfo.InvariantCulture)));
 

@@ -129,16 +129,28 @@ namespace TorvaNia.Tests
             Assert.Contains("[open] tel:" + rx.Prescriber.Phone, s);
         }
 
-        [Fact]
-        public void InactivityClosesTheDetailAndTheProfileAndLogsOut()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void InactivityClosesTheDetailAndTheProfileAndLogsOut(bool cancelledStoreTransfer)
         {
             var limit = AppConfigs.PatientProfileLimit;
             try
             {
                 app.Run(() => AppConfigs.PatientProfileLimit = TimeSpan.FromSeconds(2));
+                FreshRefill();
                 Login();
                 Tap("(tap) Patient Jane Doe");
-                Tap("(tap) Levothyroxine 50 mcg tablet");
+                if (cancelledStoreTransfer)
+                {
+                    // Two stores' prescriptions: Cancel on the store transfer prompt restarts the timer.
+                    Tap("check off", N("(tap) Lisinopril"));
+                    Tap("check off", N("(tap) Metformin"));
+                    Tap("[Refill (2)]");
+                    s = app.Do("answer Cancel");
+                }
+                else
+                    Tap("(tap) Levothyroxine 50 mcg tablet");
                 Thread.Sleep(3500);
                 s = app.Do("screen");
                 Assert.Contains("== PatientPrescriptions", s);

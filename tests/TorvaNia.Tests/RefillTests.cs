@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using TorvaNia.Base.BarcodeScannerRx;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
@@ -82,18 +81,16 @@ namespace TorvaNia.Tests
                 Type("entry", "Doe", 1);
                 Tap("[Continue]");
                 string screen = Tap("Scan Barcode");
-                Assert.Equal(!scandit, screen.Contains("== ZxingScannerPage"));
-                Assert.Contains("scanner: Barcode", screen);
-
-                Assert.Contains("entry Rx Number: 1000001", app.Do("file " + label));
                 if (scandit)
                 {
-                    // The app gave the scanner its (empty) licence settings before the scan.
-                    var scanner = app.Run(() => DependencyService.Get<IScannerRx>(DependencyFetchTarget.GlobalInstance));
-                    object Given(string name) => scanner.GetType().GetProperty(name).GetValue(scanner);
-                    Assert.Equal("", Given("AppKey"));
-                    Assert.Same(AppConfigs.ScanditSymbologies, Given("Symbologies"));
+                    // This build holds no Scandit licence key, so the scanner refuses to start.
+                    Assert.Contains("The barcode scanner could not be started.", screen);
+                    Assert.DoesNotContain("scanner: Barcode", screen);
+                    return;
                 }
+                Assert.Contains("== ZxingScannerPage", screen);
+                Assert.Contains("scanner: Barcode", screen);
+                Assert.Contains("entry Rx Number: 1000001", app.Do("file " + label));
             }
             finally
             {

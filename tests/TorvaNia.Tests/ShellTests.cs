@@ -83,7 +83,7 @@ namespace TorvaNia.Tests
 
         [Theory]
         [InlineData("upgrade", "Upgrade Required!")]
-        [InlineData("bad brand", "Something went wrong. Please try again.")]
+        [InlineData("unknown brand code", "Unknown brand code.")]
         public void AnOutdatedOrFailedStartShowsItsAlertOnTheHomePage(string fault, string alert)
         {
             Home();
@@ -94,7 +94,7 @@ namespace TorvaNia.Tests
                     brand["vcMinVersionAndroid"] = "2.0.0";
                 else
                 {
-                    app.Server.Brand = null;
+                    brand["vcBrandCode"] = "OTHER";
                     app.Run(() => { HomeController.CompanyInfo = null; });
                 }
                 app.Run(() => NavController.Initialize(NavController.Navigation));
@@ -119,7 +119,7 @@ namespace TorvaNia.Tests
             finally
             {
                 brand["vcMinVersionAndroid"] = "0.9.0";
-                app.Server.Brand = brand;
+                brand["vcBrandCode"] = "TORVANIA";
                 app.Run(() => { HomeController.SetForceUpgrade(null); HomeController.SetStartupError(null); });
                 app.Do("answer OK");
                 app.Run(() => NavController.Initialize(NavController.Navigation));

@@ -162,13 +162,14 @@ namespace TorvaNia.Tests
         }
 
         [Theory]
+        [InlineData("", "Please enter a valid 5-digit ZIP code.")]
         [InlineData("123", "Please enter a valid 5-digit ZIP code.")]
         [InlineData("10001", "No Stores!")]
         [InlineData(null, "Location")]
         public void SearchThatFindsNothingSaysWhyAndStays(string zip, string message)
         {
             string screen = Tap(Reset(), "Store Locator");
-            screen = zip != null ? SearchZip(screen, zip) : Tap(screen, "(tap) Use My Current Location");
+            screen = zip == "" ? Tap(screen, "[Continue]") : zip != null ? SearchZip(screen, zip) : Tap(screen, "(tap) Use My Current Location");
 
             Assert.StartsWith("== StoreSearch", screen);
             Assert.Contains(message, screen.Substring(screen.IndexOf("-- AlertView --")));

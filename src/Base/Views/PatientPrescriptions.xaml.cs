@@ -270,8 +270,9 @@ namespace TorvaNia.Base.Views
                         }
                         else
                         {
-                            // On cancel nothing is sent, but the timer stopped by the refill
-                            // button is not restarted here.
+                            // On cancel nothing is sent, and the timer stopped by the refill
+                            // button runs again.
+                            PatientSessionTimer.ResetTimer();
                             return;
                         }
                     }

@@ -173,7 +173,7 @@ namespace TorvaNia.Base.Views {
                 Data.bGotAddress = true;
                 // Throwing here skips the ZIP lookup and the page switch, so an invalid ZIP never
                 // reaches GetStoresByZip. bGotAddress is already set to true by this point.
-                if (!Validator.Instance.ZipCode.IsValid(ZipcodeTextBox.Text)) {
+                if (!Validator.Instance.ZipCode.IsValid(ZipcodeTextBox.Text ?? "")) {
                     throw new UserException(AppResources.Get("StoreSearch_AlertTitle"), AppResources.Get("Label_InvalidZipCode"));
                 }
                 // The ZIP text is passed as typed. Only the Validator check above stands between
