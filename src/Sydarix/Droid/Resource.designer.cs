@@ -15,6 +15,7 @@ namespace TorvaNia.Sydarix.Droid {
 		
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			global::Xamarin.Android.Crashlytics.ResourceIdManager.UpdateIdValues();
 		}
 		
 		/// <summary>Vector drawable resources.</summary>

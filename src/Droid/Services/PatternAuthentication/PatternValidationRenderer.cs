@@ -3,7 +3,6 @@ using Android.Views;
 
 using Xamarin.Forms;
 
-using TorvaNia.Droid.Services.Platform;
 using Xamarin.Forms.Platform.Android;
 
 namespace TorvaNia.Droid.Services.PatternAuthentication
