@@ -28,9 +28,8 @@ namespace TorvaNia.Droid
             // An exception that ExceptionHandlerImp handles does not end the app.
             AndroidEnvironment.UnhandledExceptionRaiser += (sender, e) => e.Handled = ExceptionHandlerImp.Handle(e.Exception);
 
-            // Plugin.Media and Plugin.Permissions find the current activity through
-            // Xamarin.Essentials; Plugin.Geolocator and Plugin.Fingerprint through
-            // Plugin.CurrentActivity.
+            // Plugin.Media and Plugin.Permissions (which Plugin.Geolocator asks) find the current
+            // activity through Xamarin.Essentials; Plugin.Fingerprint through Plugin.CurrentActivity.
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             CrossCurrentActivity.Current.Init(this, savedInstanceState);
             Plugin.Fingerprint.CrossFingerprint.SetCurrentActivityResolver(() => CrossCurrentActivity.Current.Activity);
