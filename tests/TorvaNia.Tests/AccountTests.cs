@@ -150,6 +150,7 @@ namespace TorvaNia.Tests
             app.Run(() => NavController.GoHome());
             Assert.Contains("Your session has expired. Please log in again.", Tap("My Prescriptions"));
             Assert.False(LoggedIn);
+            app.Do("answer OK");
         }
 
         [Fact]

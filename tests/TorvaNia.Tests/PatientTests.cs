@@ -175,6 +175,7 @@ namespace TorvaNia.Tests
             Assert.Contains("== AccountLogin", s);
             Assert.Contains("Your session has expired", s);
             Assert.False(app.Run(() => AccountController.IsLoggedIn));
+            app.Do("answer OK");
         }
 
         /// <summary>Rx 1000001 refillable at store 102 again, and no store remembered on the phone.</summary>
