@@ -98,7 +98,8 @@ namespace TorvaNia.RxWebApi
                                 if (response.StatusCode != HttpStatusCode.OK)
                                     return ApiResponse<T>.ErrorResponse((int)response.StatusCode,"Operation " + partialUrl + "Failed: " + result);
 
-                                ApiResponse<T> response1 = JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings);
+                                // An empty body deserializes to null: an invalid server response too.
+                                ApiResponse<T> response1 = JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings) ?? throw new JsonSerializationException("Empty reply from " + partialUrl);
                                 return response1;
                             }
                             catch (TaskCanceledException e)
@@ -185,7 +186,8 @@ namespace TorvaNia.RxWebApi
                                 if (response.StatusCode != HttpStatusCode.OK)
                                     return ApiResponse<T>.ErrorResponse((int)response.StatusCode,  "Operation " + partialUrl + "Failed: " + result);
 
-                                ApiResponse<T> response1 = JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings);
+                                // An empty body deserializes to null: an invalid server response too.
+                                ApiResponse<T> response1 = JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings) ?? throw new JsonSerializationException("Empty reply from " + partialUrl);
                                 return response1;
                             }
                             catch (TaskCanceledException e)

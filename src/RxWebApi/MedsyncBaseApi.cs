@@ -59,19 +59,19 @@ namespace TorvaNia.RxWebApi
             ApiResponse<T> response;
             try
             {
+                // The contact-id header goes on this request only, never on the shared client.
+                var request = new HttpRequestMessage(HttpMethod.Post, apiMethod);
                 if (contactID != null)
-                    HttpClient.DefaultRequestHeaders.Add("contact-id", contactID.Value.ToString());
+                    request.Headers.Add("contact-id", contactID.Value.ToString());
 
                 var stringContent = new StringContent(content, System.Text.Encoding.UTF8, "application/json");
-                var rawresponse = await HttpClient.PostAsync(apiMethod, stringContent);
+                request.Content = stringContent;
+                var rawresponse = await HttpClient.SendAsync(request);
                 var rawhtml = await rawresponse.Content.ReadAsStringAsync();
-                Console.WriteLine(rawhtml);
+                Console.WriteLine("POST: " + apiMethod);
 
-                // Cleared after the reply is read, so a later call without a contactID goes out
-                // without the header.
-                HttpClient.DefaultRequestHeaders.Remove("contact-id");
-
-                response = JsonConvert.DeserializeObject<ApiResponse<T>>(rawhtml);
+                // An empty body deserializes to null; it is reported like any unreadable reply.
+                response = JsonConvert.DeserializeObject<ApiResponse<T>>(rawhtml) ?? throw new JsonSerializationException("Empty reply from " + apiMethod);
             }
             catch (Exception ex)
             {

@@ -45,10 +45,12 @@ namespace TorvaNia.Tests
             Assert.Contains("database down", reply.errorMessage);
         }
 
-        [Fact]
-        public async Task AReplyThatIsNotJsonIsAnInvalidServerResponse()
+        [Theory]
+        [InlineData("<html>maintenance</html>")]
+        [InlineData("")]
+        public async Task AReplyThatIsNotJsonIsAnInvalidServerResponse(string body)
         {
-            var reply = await Features("/text/", http => http.Response.WriteAsync("<html>maintenance</html>"));
+            var reply = await Features("/text/", http => http.Response.WriteAsync(body));
 
             Assert.True(reply.error);
             Assert.Equal("Internal Error: Invalid Server Response!", reply.errorMessage);
