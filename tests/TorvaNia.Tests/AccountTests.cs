@@ -278,6 +278,25 @@ namespace TorvaNia.Tests
             Assert.StartsWith("== PatientList", app.Do("answer yes"));
             Assert.True(LoggedIn);
 
+            // A password changed since is stored again, after a fingerprint, by the next log in.
+            lock (app.Server)
+                Account("janedoe").Password = "Password2";
+            try
+            {
+                Tap("[Log Out]");
+                Tap("My Prescriptions");
+                app.Do("answer no");
+                app.Do("answer OK");
+                Assert.Contains("?? fingerprint", LogIn("janedoe", "Password2"));
+                app.Do("answer yes");
+                Assert.Equal("Password2", app.Run(() => SecureStorage.GetAsync(Key("pw")).Result));
+            }
+            finally
+            {
+                lock (app.Server)
+                    Account("janedoe").Password = "Password1";
+            }
+
             Start(useFingerprint: true);
             LogIn("janedoe", "Password1");
             Assert.StartsWith("== PatientList", app.Do("answer no"));

@@ -188,9 +188,10 @@ namespace TorvaNia.Base.Controllers
                         var storedPasswordKey = $"{AppText.Get("BrandName")}_rxtouch_pw";
                         var exitingUserName = await SecureStorage.GetAsync(storedUsernameKey);
 
-                        // True when no username is stored yet. Only then is the user asked to
-                        // confirm with a fingerprint so the new credentials can be saved.
-                        var passwordMatchExists = string.IsNullOrEmpty(exitingUserName);
+                        // True when no username is stored yet, or the stored username or password
+                        // differs from this login's. Only then is the user asked to confirm with a
+                        // fingerprint so the new credentials can be saved.
+                        var passwordMatchExists = exitingUserName != vcUsername || await SecureStorage.GetAsync(storedPasswordKey) != vcPassword;
 
                         if (passwordMatchExists)
                         {
