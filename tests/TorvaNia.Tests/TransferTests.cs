@@ -93,7 +93,7 @@ namespace TorvaNia.Tests
             Assert.Contains("?? scanner", app.Do($"tap {Line(s, "Barcode.png")}"));
             s = app.Do($"file {barcode}");
             Assert.Contains("entry : 1000051", s);
-            Assert.Contains("?? camera", app.Do($"tap {Line(s, "Prescription Label Photo")}"));
+            Assert.Matches(@"\?\? camera: Photo Receipts/RxLabel\d{14}\.jpg:", app.Do($"tap {Line(s, "Prescription Label Photo")}"));
             s = app.Do($"file {barcode}");
             Assert.Contains("Photo added", s);
             s = app.Do($"tap {Line(s, "[Continue]")}");
@@ -121,6 +121,7 @@ namespace TorvaNia.Tests
         [InlineData("1000051", true)]
         [InlineData("55-1234", true)]
         [InlineData("RX-1000051", false)]
+        [InlineData("10A0051", false)]
         [InlineData("12345678901234567890123456789", false)]
         public void TransferRxNumbersMayHoldDashesAfterDigitsOnlyAndUpTo28Characters(string rx, bool valid)
         {

@@ -167,7 +167,7 @@ namespace TorvaNia.Base.Controllers
             StoreCameraMediaOptions mediaOptions = new StoreCameraMediaOptions
             {
                 Directory = "Receipts",
-                Name = $"RxLabel{DateTime.UtcNow}.jpg",
+                Name = $"RxLabel{DateTime.UtcNow:yyyyMMddHHmmss}.jpg",
                 PhotoSize = PhotoSize.Medium
             };
             GC.Collect();
@@ -188,12 +188,14 @@ namespace TorvaNia.Base.Controllers
                     MediaFile file = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
                     if (file != null)
                     {
-                        Stream stream = file.GetStream();
-                        byte[] bytes = new byte[stream.Length];
-                        // The cast to int limits photos to 2 GB. A single ReadAsync may return
-                        // fewer bytes than requested.
-                        await stream.ReadAsync(bytes, 0, (int)stream.Length);
-                        return bytes;
+                        using (Stream stream = file.GetStream())
+                        {
+                            byte[] bytes = new byte[stream.Length];
+                            // The cast to int limits photos to 2 GB. A single ReadAsync may return
+                            // fewer bytes than requested.
+                            await stream.ReadAsync(bytes, 0, (int)stream.Length);
+                            return bytes;
+                        }
                     }
                 }
             }

@@ -10,7 +10,7 @@ namespace TorvaNia.Base.Services
     public class RxNumberValidator : BaseValidator
     {
         static Regex NumberReg = new Regex(@"\D", RegexOptions.Compiled);
-        static Regex TransferNumberReg = new Regex(@"\D-", RegexOptions.Compiled);
+        static Regex TransferNumberReg = new Regex(@"[^\d-]|\D-", RegexOptions.Compiled);
 
         public override bool IsValid(String inStr)
         {
@@ -43,9 +43,9 @@ namespace TorvaNia.Base.Services
 
                 if (inStr.Length > 0)
                 {
-                    // Convert.ToInt32 throws above 2147483647, so a cleaned number with more than
-                    // ten digits fails here even though IsValid allows 28.
-                    var _tryInt = Convert.ToInt32(inStr) + 1;
+                    // Decimal holds all 28 digits that IsValid allows, so only a number that
+                    // does not parse fails here.
+                    var _tryInt = Convert.ToDecimal(inStr) + 1;
 
                 }
 
