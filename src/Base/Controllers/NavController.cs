@@ -151,8 +151,11 @@ namespace TorvaNia.Base.Controllers
                     case ProcessActionType.OpenApp:
                         if (process.Data is OpenAppURL openAppData)
                         {
-                            // Only the Android keys are used, whatever the platform.
-                            await NavController.OpenApp(openAppData.AndroidAppKey, openAppData.AndroidStoreURL);
+                            // Each platform opens its own app key and store page.
+                            if (Device.RuntimePlatform == Device.iOS)
+                                await NavController.OpenApp(openAppData.IOSAppKey, openAppData.IOSStoreURL);
+                            else
+                                await NavController.OpenApp(openAppData.AndroidAppKey, openAppData.AndroidStoreURL);
                         }
                         break;
                     case ProcessActionType.Logout:
