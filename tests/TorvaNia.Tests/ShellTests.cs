@@ -255,6 +255,32 @@ namespace TorvaNia.Tests
                 Assert.Equal(label, row.LabelText);
         }
 
+        [Fact]
+        public void WorkHandedToTheMainThreadIsWaitedForAndACountdownStartedAgainFiresOnce()
+        {
+            var call = System.Threading.Tasks.Task.Run(() =>
+            {
+                int ranOn = 0;
+                ThreadsControl.EnsureUIThread(() => ranOn = Environment.CurrentManagedThreadId);
+                return ranOn;
+            });
+            while (!call.Wait(50))
+                app.Do("screen");
+            Assert.Equal(app.Run(() => Environment.CurrentManagedThreadId), call.Result);
+
+            int calls = 0;
+            app.Run(() =>
+            {
+                var timer = new CancelableTimer<int>(1, () => ++calls);
+                timer.StartTimer();
+                timer.StopTimer();
+                timer.StartTimer();
+            });
+            System.Threading.Thread.Sleep(1500);
+            app.Do("screen");
+            Assert.Equal(1, calls);
+        }
+
         [Theory]
         [InlineData("StoreEvents", "== WebViewPage: Store Events", 3, null, true)]
         [InlineData("Health", "== HealthLibraryWebview", 3, null, true)]

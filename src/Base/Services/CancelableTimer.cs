@@ -14,6 +14,7 @@ namespace TorvaNia.Base.Services
         Boolean IsCancelled;
         DateTime finishTime;
         TimeSpan durationTimeSpan;
+        int runs;
 
 
         public CancelableTimer(int seconds, Func<T> callback)
@@ -29,12 +30,15 @@ namespace TorvaNia.Base.Services
             // The deadline uses the wall clock and is checked only once per second, so the
             // callback can fire up to about one second late.
             finishTime = DateTime.Now.Add(durationTimeSpan);
+            // Each start counts as a new run, so the device timer of an earlier run stops on its
+            // next tick instead of ticking on with this run's flag and deadline.
+            int run = ++runs;
 
             Device.StartTimer(new TimeSpan(0, 0, 1), () =>
             {
                 // Returning false stops the Device timer, so a stopped timer stops ticking on its
                 // next tick.
-                if (IsCancelled)
+                if (IsCancelled || run != runs)
                     return false;
                 if (DateTime.Compare(finishTime, DateTime.Now) < 0)
                 {

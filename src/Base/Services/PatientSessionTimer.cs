@@ -15,7 +15,7 @@ namespace TorvaNia.Base.Services
         private TimeSpan _durationTimeSpan;
         private bool _isCancelled;
         private DateTime _finishTime;
-        private bool _isTimerRunning;
+        private volatile bool _isTimerRunning;
         private Timer _timer;
         private AutoResetEvent _autoResetEvent;
         private bool _timedout;

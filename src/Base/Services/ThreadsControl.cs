@@ -41,7 +41,7 @@ namespace TorvaNia.Base.Services
         /// na mainThread e aguarda a action ser executada na thread da UI.
         /// </summary>
         /// <param name="a"></param>
-        public async static void EnsureUIThread(Action a)
+        public static void EnsureUIThread(Action a)
         {
             if (IsOnMainThread)
                 a();
@@ -65,7 +65,9 @@ namespace TorvaNia.Base.Services
                     }
                 });
 
-                await tcs.Task;
+                // Blocks this background thread until the action has run, and rethrows its
+                // exception to the caller.
+                tcs.Task.GetAwaiter().GetResult();
             }
         }
 
