@@ -69,6 +69,26 @@ namespace TorvaNia.Tests
         }
 
         [Theory]
+        [InlineData("Email", "", 0, 255, "")]
+        [InlineData("MultiEmail", "jane.doe@", 0, 255, "is not in a valid format.")]
+        [InlineData("PhoneNumber", "1 (312) 555-0111", 1, 10, "3125550111")]
+        [InlineData("PhoneNumber", "", 0, 10, "")]
+        [InlineData("PhoneNumber", "(112) 555-0111", 1, 10, "contained invalid characters.")]
+        [InlineData("RxNumber", "10000410102", 1, 28, "10000410102")]
+        public void FormFieldsGiveTheirCleanValueOrWhatIsWrong(string field, string typed, int minLength, int maxLength, string expected)
+        {
+            var validator = (BaseValidator)typeof(Validator).GetField(field).GetValue(Check);
+            try
+            {
+                Assert.Equal(expected, validator.Validate(validator.DefaultClean, typed, minLength, maxLength));
+            }
+            catch (FormatException e)
+            {
+                Assert.Equal(expected, e.Message);
+            }
+        }
+
+        [Theory]
         [InlineData("Mary-Jane O'Brien", true)]
         [InlineData("J@ne!", false)]
         public void NamesAllowLettersHyphensApostrophesAndSpaces(string name, bool valid)
@@ -98,6 +118,14 @@ namespace TorvaNia.Tests
         public void SafeConvertReadsNumbersAndGivesZeroForTheRest(object value, int expected)
         {
             Assert.Equal(expected, SafeConvert.ToInt(value));
+        }
+
+        [Theory]
+        [InlineData("12345678.91")]
+        [InlineData(12345678.91)]
+        public void SafeConvertKeepsEveryDigitOfAnAmount(object value)
+        {
+            Assert.Equal(12345678.91m, SafeConvert.Convert(typeof(decimal), value));
         }
     }
 }

@@ -376,7 +376,7 @@ namespace TorvaNia.Base.Services
                     return System.Convert.ToDateTime(str);
                 }
 
-                System.Convert.ToDateTime(obj);
+                return System.Convert.ToDateTime(obj);
             }
             catch
             {
@@ -419,8 +419,16 @@ namespace TorvaNia.Base.Services
             }
             else if (type == typeof(decimal) || type == typeof(decimal?))
             {
-                // Goes through float, so the decimal keeps only about seven significant digits.
-                return (decimal)SafeConvert.ToFloat(obj);
+                // Converts straight to decimal, so a money amount keeps all its digits; what Convert
+                // can't read falls back to the loose float rules above (0 when unreadable).
+                try
+                {
+                    return System.Convert.ToDecimal(obj);
+                }
+                catch
+                {
+                    return (decimal)SafeConvert.ToFloat(obj);
+                }
             }
             else if (type == typeof(float) || type == typeof(float?))
             {

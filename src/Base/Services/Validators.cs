@@ -108,9 +108,10 @@ namespace TorvaNia.Base.Services
             inStr = inStr.Trim();
 
             //
-            // Check for invalid data
+            // Check for invalid data; empty text is left to the length checks, so an optional
+            // field may stay empty.
             //
-            if (!IsValid(inStr))
+            if (inStr.Length > 0 && !IsValid(inStr))
             {
                 // The suggested value is the cleaned string, meaning the input with the offending
                 // characters removed.
@@ -229,8 +230,9 @@ namespace TorvaNia.Base.Services
         private static Regex LoginReg = new Regex("[^\\w\\.@-]", RegexOptions.Compiled);
         public override bool IsValid(string inStr)
         {
-            // IsValid already applies the full e-mail pattern, so an empty string fails here
-            // before the empty-optional check in ValidateText is reached.
+            // IsValid applies the full e-mail pattern, so an empty string fails here. The base
+            // ValidateText skips this check for empty text, which ValidateText then accepts when
+            // the field is optional.
             return EmailReg.IsMatch(inStr);
         }
         /// <summary>
@@ -325,6 +327,11 @@ namespace TorvaNia.Base.Services
                         throw new FormatException("is not in a valid format.", Format(inStr));
                     }
                 }
+            }
+            // A single address, with no separator, is matched as a whole.
+            if (!inStr.Contains(";") && !inStr.Contains(",") && !EmailReg.IsMatch(inStr))
+            {
+                throw new FormatException("is not in a valid format.", Format(inStr));
             }
             
 
@@ -478,9 +485,9 @@ namespace TorvaNia.Base.Services
         public override string ValidateText(bool Clean, string inStr, int MinLength, int MaxLength)
         {
             // Cleaning is always on and length checks are turned off here, whatever the caller
-            // passes. The 10-digit pattern in IsValid still runs first and throws on any other
-            // length.
-            inStr = base.ValidateText(true, inStr, -1, -1);
+            // passes. The 10-digit pattern in IsValid runs last, through the base, on the number
+            // without its country code.
+            inStr = this.Clean(inStr);
 
             if (MinLength <= 0 && inStr.Length == 0)
             {
@@ -498,7 +505,7 @@ namespace TorvaNia.Base.Services
             {
                 throw new FormatException("must be " + MaxLength + " digits long.", Format(inStr));
             }
-            return inStr;
+            return base.ValidateText(false, inStr, -1, -1);
         }
 
         /// <summary>
@@ -634,10 +641,9 @@ namespace TorvaNia.Base.Services
                 // A date that parses is shown as MM/dd/yyyy, for example 03/05/2020.
                 return Format(aDate);
             }
-            var aStr = Clean(inStr);
-            // If parsing fails, the cleaned text is padded with '?' and split into 2, 2 and 4
-            // characters. The slashes stay in the cleaned text, so they are counted as positions
-            // too.
+            var aStr = DateCleanReg.Replace(inStr, "");
+            // If parsing fails, the digits alone are padded with '?' and split into 2, 2 and 4
+            // characters.
             aStr = aStr.PadRight(10, '?');
             return string.Format("{0}/{1}/{2}", aStr.Substring(0, 2), aStr.Substring(2, 2), aStr.Substring(4, 4));
         }
@@ -706,10 +712,10 @@ namespace TorvaNia.Base.Services
                     x++;
                 }
             }
-            catch (Exception)
+            catch (Exception e) when (!(e is FormatException))
             {
-                // Every failure is reported as an invalid integer, including a too-short error
-                // thrown by the base, so the original message is lost.
+                // A number that Int32 can't hold is reported as an invalid integer; the base's
+                // own errors, such as a too-short value, reach the caller as they are.
                 throw new FormatException("is not a valid integer.", Format(inStr));
             }
             return inStr;
