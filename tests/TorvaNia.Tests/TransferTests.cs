@@ -84,6 +84,8 @@ namespace TorvaNia.Tests
             string s = app.Do("screen");
             s = app.Do($"tap {Line(s, "(tap) Transfer Rx")}");
             Assert.StartsWith("== TransferPatientInfo", s);
+            // A date of birth pasted as digits only gets both slashes.
+            Assert.Contains("entry mm/dd/yyyy: 04/12/1985\n", app.Do($"type {Line(s, "entry", 2)} 04121985"));
             string[] patient = { "Jane", "Doe", "04/12/1985", "3125550100" };
             for (int i = 0; i < patient.Length; i++)
                 s = app.Do($"type {Line(s, "entry", i)} {patient[i]}");

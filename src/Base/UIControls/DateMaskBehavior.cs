@@ -54,6 +54,10 @@ namespace TorvaNia.Base.UIControls
         {
             var entry = sender as Entry;
             var currentText = entry.Text;
+            if (currentText == null)
+            {
+                return;
+            }
 
             currentText = Validator.Instance.Date.Clean(currentText);
 
@@ -109,10 +113,11 @@ namespace TorvaNia.Base.UIControls
                     // the text has fewer.
                     int foundCount2 = _positions.Where(x => x.Value.ToString() == posValue).Count();
 
-                    // "053" gets '/' at index 2 and becomes "05/3".
+                    // "053" gets '/' at index 2 and becomes "05/3"; the next position is checked
+                    // in the text with this slash in it, so "05032000" becomes "05/03/2000".
                     if (tValue != posValue && foundCount < foundCount2)
                     {
-                        formatedText = text.Insert(pos.Key, posValue);
+                        text = formatedText = text.Insert(pos.Key, posValue);
                     }
 
 
