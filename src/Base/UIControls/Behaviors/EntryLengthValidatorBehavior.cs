@@ -30,7 +30,7 @@ namespace TorvaNia.Base.UIControls.Behaviors
             // Text longer than MaxLength by more than one character (for example a paste) is cut
             // by only one character per pass. Setting Text raises TextChanged again, so the
             // cutting repeats until the length fits.
-            if(entry.Text.Length > this.MaxLength)
+            if(entry.Text != null && entry.Text.Length > this.MaxLength)
             {
                 var text = entry.Text;
                 text = text.Remove(text.Length -1);
