@@ -14,7 +14,8 @@ namespace TorvaNia.Base.UIControls
         /// </summary>
         public static BindableProperty PrescriptionProperty =
             BindableProperty.Create (nameof(Prescription), typeof(PatientProfileHistory),
-                typeof(PatientProfileHistory), new PatientProfileHistory ());
+                typeof(PrescriptionHistoryItem), new PatientProfileHistory (),
+                propertyChanged: (bindable, oldValue, newValue) => ((PrescriptionHistoryItem)bindable).SetupAccessibility ());
 
         /// <summary>
         /// This view itself, as x:Name="this" would declare it; set by InitializeComponent.
@@ -37,9 +38,9 @@ namespace TorvaNia.Base.UIControls
         }
 
         /// <summary>
-        /// Builds the screen-reader name once, from whatever Prescription holds at that moment. It
-        /// is not re-run when the bindable property changes later, so a binding that sets
-        /// Prescription after construction leaves the old description.
+        /// Builds the screen-reader name from what Prescription holds; it runs again whenever the
+        /// bindable property changes, so a binding that sets Prescription after construction
+        /// updates the description.
         /// </summary>
         private void SetupAccessibility()
         {

@@ -15,13 +15,13 @@ namespace TorvaNia.Base.UIControls
 		/// <summary>
 		///     The click command property
 		/// </summary>
-		public static readonly BindableProperty ClickCommandProperty = BindableProperty.Create("ClickCommand", typeof(Command), typeof(SelectedStoreView));
+		public static readonly BindableProperty ClickCommandProperty = BindableProperty.Create("ClickCommand", typeof(Command), typeof(PrescriptionItem));
 
 		/// <summary>
 		///     The prescription property
 		/// </summary>
 		public static BindableProperty PrescriptionProperty = BindableProperty.Create("Prescription", typeof(PatientProfile), typeof(PrescriptionItem),
-			new PatientProfile(), BindingMode.TwoWay);
+			new PatientProfile(), BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) => ((PrescriptionItem)bindable).SetupAccessibility());
 
 		/// <summary>
 		///     The is refillable property
@@ -49,9 +49,8 @@ namespace TorvaNia.Base.UIControls
 		{
 			InitializeComponent();
 
-			// With this constructor Prescription is still the default empty PatientProfile, so the
-			// spoken summary is built from that and is not rebuilt when Prescription is bound
-			// later.
+			// With this constructor Prescription is still the default empty PatientProfile; the
+			// spoken summary is built again when Prescription is bound later.
 			SetupAccessibility();
 		}
 
