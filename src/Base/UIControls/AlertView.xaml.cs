@@ -38,6 +38,7 @@ namespace TorvaNia.Base.UIControls
             Reset();
             DialogTitle.Text = title;
             DialogMessageView.Content = messageView;
+            DialogIcon.IsVisible = false;
 
             if (!string.IsNullOrEmpty(okBtnTitle))
             {

@@ -15,7 +15,7 @@ namespace TorvaNia.Base.UIControls
         /// command makes taps do nothing.
         /// </summary>
         public static readonly BindableProperty ClickCommandProperty =
-            BindableProperty.Create(nameof(ClickCommand), typeof(Command), typeof(SelectedStoreView), null, BindingMode.OneWay);
+            BindableProperty.Create(nameof(ClickCommand), typeof(Command), typeof(CameraBoxView), null, BindingMode.OneWay);
 
         public static readonly BindableProperty LabelTextProperty =
           BindableProperty.Create(nameof(LabelText), typeof(string), typeof(CameraBoxView), "");

@@ -36,6 +36,7 @@ namespace TorvaNia.Base.UIControls
             ThirdButtonClicked = false;
             DialogTitle.Text = title;
             DialogMessageView.Content = messageView;
+            DialogIcon.IsVisible = false;
 
             if (!string.IsNullOrEmpty(yesBtnTitle))
                 YesBtn.Text = yesBtnTitle;
@@ -86,6 +87,7 @@ namespace TorvaNia.Base.UIControls
             ThirdButtonClicked = false;
             DialogTitle.Text = title;
             DialogMessageView.Content = messageView;
+            DialogIcon.IsVisible = false;
 
             if (!string.IsNullOrEmpty(yesBtnTitle))
                 YesBtn.Text = yesBtnTitle;

@@ -318,13 +318,13 @@ namespace TorvaNia.Base.UIControls
       {
          if (ThreadsControl.IsOnMainThread)
          {
-            await showActivityIndicator(a, null);
+            await showActivityIndicator(a, alertTitle);
          }
          else
          {
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
+            await Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () =>
             {
-               await showActivityIndicator(a, null);
+               await showActivityIndicator(a, alertTitle);
             });
          }
       }
@@ -336,6 +336,7 @@ namespace TorvaNia.Base.UIControls
             showActivityIndicator();
 
             await a.Invoke();
+            hideActivityIndicator();
          }
          catch (UserException e)
          {

@@ -368,10 +368,9 @@ namespace TorvaNia.Base.UIControls
             }
             else
             {
-                // Off the main thread the work is posted and this method returns at once, so the
-                // caller's await finishes before the process has run or any error alert has been
-                // shown.
-                Device.BeginInvokeOnMainThread(async () =>
+                // Off the main thread the work is posted and awaited, so the caller's await
+                // finishes after the process has run and any error alert has been answered.
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     await showActivityIndicator(a, alertTitle);
                 });
@@ -384,9 +383,8 @@ namespace TorvaNia.Base.UIControls
             {
                 showActivityIndicator();
 
-                // On success the spinner is not hidden here; it stays until a popup appears or the
-                // menu hides.
                 await a();
+                hideActivityIndicator();
             }
             catch (UserException ex1)
             {

@@ -325,15 +325,15 @@ namespace TorvaNia.Base.UIControls
 
         public async Task ShowActivityIndicator(Func<Task> a, string alertTitle = null)
         {
-            // Off the main thread the work is posted and this method returns at once, so callers
-            // awaiting it are not awaiting the wrapped action or any alert it raises.
+            // Off the main thread the work is posted and awaited, so callers awaiting it await the
+            // wrapped action and any alert it raises.
             if (ThreadsControl.IsOnMainThread)
             {
                 await showActivityIndicator(a, alertTitle);
             }
             else
             {
-                Device.BeginInvokeOnMainThread(async () =>
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     await showActivityIndicator(a, alertTitle);
                 });
@@ -346,6 +346,7 @@ namespace TorvaNia.Base.UIControls
             {
                 showActivityIndicator();
                 await a();
+                hideActivityIndicator();
             }
             catch (UserException err)
             {
