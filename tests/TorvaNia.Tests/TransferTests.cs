@@ -175,11 +175,12 @@ namespace TorvaNia.Tests
         }
 
         [Fact]
-        public void DecliningTransferAllSendsNothingAndARefusalShowsTheServersReason()
+        public void DecliningTransferAllSendsNothingAndARetryAfterARefusalStillSendsThePhoto()
         {
             int before = app.Server.Transfers.Count;
+            byte[] photo = File.ReadAllBytes(BarcodeFile("1000051"));
             app.Run(() => SessionSettings.ContactId = "");
-            string s = Open(Filled("3125550102", null));
+            string s = Open(Filled("3125550102", photo));
             s = app.Do($"tap {Line(s, "check off")}");
             s = app.Do($"tap {Line(s, "[Submit]")}");
             Assert.Contains("Transfer All Prescriptions", s);
@@ -190,7 +191,15 @@ namespace TorvaNia.Tests
             Assert.StartsWith("== TransferInfoReview", s);
             Assert.Contains("Failed to submit transfer, The old pharmacy is the store you chose", s);
             Assert.Equal(before, app.Server.Transfers.Count);
-            app.Do("answer OK");
+
+            // The user corrects the old pharmacy's phone and submits again.
+            s = app.Do($"tap {Line(app.Do("answer OK"), "(tap) Transfer from")}");
+            s = app.Do($"tap {Line(s, "[Continue]")}");
+            s = app.Do($"type {Line(s, "entry")} 8475550123");
+            s = app.Do($"tap {Line(s, "[Continue]")}");
+            Assert.Contains("Photo added", s);
+            Assert.StartsWith("== TransferSubmitted", app.Do($"tap {Line(s, "[Submit]")}"));
+            Assert.Equal(photo, app.Server.Transfers.Last().Image);
         }
     }
 }

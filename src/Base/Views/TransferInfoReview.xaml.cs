@@ -134,13 +134,8 @@ namespace TorvaNia.Base.Views
                         Data.ImageTransfer.HasTransferImage ?
                         Convert.ToBase64String(Data.ImageTransfer.bTransferImage) : null;
 
-                    // The raw bytes are discarded here, so HasTransferImage and SetupCameraBox
-                    // cannot show the photo again after a submit attempt, even a failed one.
-                    Data.ImageTransfer.bTransferImage = null;
                     Data.ImageTransfer.bTransferAll = isConfirmAll;
 
-                    // Clearing the image bytes and collecting before the upload leaves only the
-                    // Base64 copy in memory while the request is in flight.
                     GC.Collect();
 
                     var apiResponse = await webApi.Refill.SubmitTransferWithImage(
@@ -148,8 +143,9 @@ namespace TorvaNia.Base.Views
 
                     if (apiResponse.success)
                     {
-                        // After a successful submit the Base64 copy is dropped too, so the model
-                        // no longer holds the image in any form.
+                        // Only after a successful submit are the raw bytes and the Base64 copy
+                        // dropped, so a failed submit keeps the photo for the retry.
+                        Data.ImageTransfer.bTransferImage = null;
                         Data.ImageTransfer.vcTransferImageString = null;
                         Data.IsSubmitted = true;
 
