@@ -4,6 +4,7 @@ using System.Linq;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
+using TorvaNia.Base.Views.Home;
 using TorvaNia.Configs;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
@@ -97,6 +98,21 @@ namespace TorvaNia.Tests
             Assert.Equal(new[] { "Settings", "ChangePassword", "ResetPassword", "Logout", "Home" }, HomeController.GetSideMenuItems().Select(p => p.Title));
             Assert.Equal(new List<string> { "StoreLocator", "Refill" }, ProcessControllerFactory.CustomMenuAOrder);
             Assert.Equal("pharmacy", StoreLocatorController.GetFilters().Single().Name);
+        }
+
+        [Fact]
+        public void HomePageCFramesEachGroupEvenANamelessFirstOne()
+        {
+            var frames = app.Run(() =>
+            {
+                ProcessControllerFactory.Init();
+                HomeController.ImportSettings(Brand(
+                    Text("customAppProcesses", "[{\"Title\":\"Coupons\",\"HomeGroup\":\"\",\"ActionType\":2,\"CustomLabel\":\"Coupons\"}]"),
+                    Text("homePageGroups", "[\"\",\"Store\"]")));
+                return new HomePageC().GenerateMenu().Children.Count;
+            });
+
+            Assert.Equal(2, frames);
         }
 
         [Fact]

@@ -103,7 +103,7 @@ namespace TorvaNia.Base.Views.Home
             var frames = new List<List<AppProcess>>();
             foreach (var item in items)
             {
-                if (currentGroup != item.HomeGroup)
+                if (frames.Count == 0 || currentGroup != item.HomeGroup)
                 {
                     currentGroup = item.HomeGroup;
                     var group = new List<AppProcess>();
