@@ -106,8 +106,9 @@ namespace TorvaNia.Base.Views
                         zxing.OnScanResult += (ZXing.Result result) =>
                             Device.BeginInvokeOnMainThread(async () =>
                             {
-                                // Analysis stops at once so further frames don't raise more
-                                // results while the scanner page is being popped.
+                                // Frames read before this runs queue more of these actions; only
+                                // the first, which stops analysis, parses and pops the page.
+                                if (!zxing.IsAnalyzing) return;
                                 zxing.IsAnalyzing = false;
                                 var parsedBarcodeValue = string.Empty;
                                 try

@@ -108,11 +108,12 @@ namespace TorvaNia.Base.Views
                     };
                     zxing.OnScanResult += (result) =>
                     {
-                        // The ZXing callback runs off the UI thread. Analysis stops before the
-                        // page is popped so that a second frame does not write the field or pop
-                        // the page twice.
+                        // The ZXing callback runs off the UI thread, and every frame read before
+                        // the first queued action runs queues one more. Only the first action,
+                        // which stops analysis, writes the field and pops the page.
                         Device.BeginInvokeOnMainThread(async () =>
                         {
+                            if (!zxing.IsAnalyzing) return;
                             zxing.IsAnalyzing = false;
                             rxNumber.Text = result.Text;
                             await Navigation.PopAsync();
