@@ -72,10 +72,10 @@ namespace TorvaNia.Base.Views
                 CameraBoxControl.LabelText = "";
                 CameraBoxControl.InstructionText = AppResources.Get("CameraBoxView_InstructionAfter");
                 CameraBoxControl.IsAfter = true;
-                // The stream is created once and returned by the factory on every call. It is not
-                // rewound, so a second read starts at its end.
-                Stream stream = new MemoryStream(Data.ImageTransfer.bTransferImage);
-                CameraBoxControl.IconSource = ImageSource.FromStream(() => stream);
+                // The factory opens a new stream over the photo on every call, so a reload of the
+                // image reads the whole photo again.
+                byte[] photo = Data.ImageTransfer.bTransferImage;
+                CameraBoxControl.IconSource = ImageSource.FromStream(() => new MemoryStream(photo));
             }
             else
             {

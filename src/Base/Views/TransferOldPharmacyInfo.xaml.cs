@@ -178,10 +178,10 @@ namespace TorvaNia.Base.Views
                 CameraBoxControl.LabelText = "";
                 CameraBoxControl.InstructionText = AppResources.Get("CameraBoxView_InstructionAfter");
                 CameraBoxControl.IsAfter = true;
-                // The stream is created once and is not rewound, so the image source can be read
-                // only once from this closure.
-                Stream stream = new MemoryStream(Data.ImageTransfer.bTransferImage);
-                CameraBoxControl.IconSource = ImageSource.FromStream(() => stream);
+                // The factory opens a new stream over the photo on every call, so a reload of the
+                // image reads the whole photo again.
+                byte[] photo = Data.ImageTransfer.bTransferImage;
+                CameraBoxControl.IconSource = ImageSource.FromStream(() => new MemoryStream(photo));
                 return;
             }
 

@@ -24,10 +24,10 @@ namespace TorvaNia.Base.Views
 
             TitleBar.TitleBarText = "Transfer Rx";
 
-            var stream = new MemoryStream(data.ImageTransfer.bTransferImage);
-            // The factory hands back the same MemoryStream on every call, so a second load by the
-            // Image would read from the end of an already-consumed stream.
-            ReviewPhoto.Source = ImageSource.FromStream(() => { return stream; });
+            var photo = data.ImageTransfer.bTransferImage;
+            // The factory opens a new MemoryStream over the photo on every call, so each load by
+            // the Image reads the whole photo.
+            ReviewPhoto.Source = ImageSource.FromStream(() => { return new MemoryStream(photo); });
             // Height is set to the screen width, giving a square box; with Aspect.Fill the photo
             // is stretched to it rather than letterboxed.
             ReviewPhoto.HeightRequest = Screen.Width;
