@@ -24,7 +24,7 @@ namespace TorvaNia.Base.Views
       Content.BindingContext = this;
       InitializeComponent();
 
-      TitleBar.TitleBarText = Text.AppResources.Get("RecoverPassword_Title");
+      TitleBar.TitleBarText = Text.AppResources.Get("CreateAccount_Title");
     }
 
     async void ViewProfile_Clicked(object sender, EventArgs e)

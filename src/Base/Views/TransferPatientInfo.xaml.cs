@@ -108,8 +108,8 @@ namespace TorvaNia.Base.Views
 			if (String.IsNullOrEmpty(lastName.Text))
 				missing = String.Format("{0}\n - {1}", missing, lastName.LabelText);
 
-			// The birth date counts as missing only when it equals today's date.
-			if (Data.ImageTransfer.dtDateOfBirth == Convert.ToDateTime(DateTime.Today))
+			// Like the fields above, the birth date counts as missing when its box is empty.
+			if (String.IsNullOrEmpty(dateOfBirth.Text))
 				missing = String.Format("{0}\n - {1}", missing, dateOfBirth.LabelText);
 
 			return missing;

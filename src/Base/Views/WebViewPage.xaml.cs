@@ -41,12 +41,12 @@ namespace TorvaNia.Base.Views
                 if (IsExceptionDomain(e.Url))
                     return;
 
-                if (e.Result == WebNavigationResult.Failure)
+                if (e.Result == WebNavigationResult.Failure && webview.IsVisible)
                 {
                     webview.IsVisible = false;
 
-                    // Each failed navigation appends another notice, so two failures show the
-                    // message twice.
+                    // Only the first failure, which hides the web view, appends the notice, so
+                    // later failures do not show the message again.
                     this.mainView.Children.Add(BuildErrorView(titleText));
                 }
             };

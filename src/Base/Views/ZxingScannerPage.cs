@@ -34,8 +34,6 @@ namespace TorvaNia.Base.Views
             // Torch state is fixed here from the static flag at construction time.
             zxing.IsTorchOn = TorchEnabled;
             AbsoluteLayout overlay = CreateOverlay();
-            // The three-second timer starts here, before OnAppearing has set IsScanning.
-            EnableAutoFocus();
 
             // The overlay is added after the scanner view so it draws on top of the camera
             // preview.
@@ -156,6 +154,8 @@ namespace TorvaNia.Base.Views
         {
 			base.OnAppearing();
             zxing.IsScanning = true;
+            // The three-second timer starts on each appearing, as it ends once scanning stops.
+            EnableAutoFocus();
         }
 
         protected override void OnDisappearing()
@@ -174,8 +174,8 @@ namespace TorvaNia.Base.Views
             TimeSpan timeSpan = new TimeSpan(0, 0, 0, 3, 0);
             Device.StartTimer(timeSpan, () =>
             {
-                // Returning false stops the timer for good. It is never restarted, even if
-                // scanning resumes later.
+                // Returning false stops the timer; OnAppearing starts a new one when scanning
+                // resumes.
                 if (zxing.IsScanning)
                 {
                     zxing.AutoFocus();

@@ -113,9 +113,9 @@ namespace TorvaNia.Base.Views.Home
 						if (r % 2 == 0)
 						{
 							grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-							// This is compared with the length of the order list, not with the
-							// number of tiles actually placed.
-							if (r + 1 == ProcessControllerFactory.CustomMenuAOrder.Count)
+							// This is compared with the number of titles in the order list that
+							// match a menu item, i.e. the tiles that will be placed.
+							if (r + 1 == ProcessControllerFactory.CustomMenuAOrder.Count(t => menuItems.Exists(a => a.Title == t)))
 							{
 								View menuItemView = GetMenuItemView(processItem);
 								grid.Children.Add(menuItemView, 0, c);
