@@ -108,11 +108,12 @@ namespace TorvaNia.Base.Views
                     };
                     zxing.OnScanResult += (result) =>
                     {
-                        // The ZXing callback runs off the UI thread. Analysis stops before the
-                        // page is popped so that a second frame does not write the field or pop
-                        // the page twice.
+                        // The ZXing callback runs off the UI thread, and every frame read before
+                        // the first queued action runs queues one more. Only the first action,
+                        // which stops analysis, writes the field and pops the page.
                         Device.BeginInvokeOnMainThread(async () =>
                         {
+                            if (!zxing.IsAnalyzing) return;
                             zxing.IsAnalyzing = false;
                             rxNumber.Text = result.Text;
                             await Navigation.PopAsync();
@@ -177,10 +178,10 @@ namespace TorvaNia.Base.Views
                 CameraBoxControl.LabelText = "";
                 CameraBoxControl.InstructionText = AppResources.Get("CameraBoxView_InstructionAfter");
                 CameraBoxControl.IsAfter = true;
-                // The stream is created once and is not rewound, so the image source can be read
-                // only once from this closure.
-                Stream stream = new MemoryStream(Data.ImageTransfer.bTransferImage);
-                CameraBoxControl.IconSource = ImageSource.FromStream(() => stream);
+                // The factory opens a new stream over the photo on every call, so a reload of the
+                // image reads the whole photo again.
+                byte[] photo = Data.ImageTransfer.bTransferImage;
+                CameraBoxControl.IconSource = ImageSource.FromStream(() => new MemoryStream(photo));
                 return;
             }
 
