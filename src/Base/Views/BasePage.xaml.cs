@@ -298,9 +298,9 @@ namespace TorvaNia.Base.Views
                 }
             }
             else {
-                // Off the main thread the work is only queued, so the returned task completes
-                // before the action runs and its errors are handled inside the queued call.
-                Device.BeginInvokeOnMainThread(async () => {
+                // Off the main thread the work is posted and awaited, so the returned task
+                // completes after the action has run and its errors have been handled.
+                await Device.InvokeOnMainThreadAsync(async () => {
                     await showActivityIndicator(a, alertTitle);
                     if (autoHide) {
                         ActivitySpinner.IsVisible = false;
@@ -367,9 +367,9 @@ namespace TorvaNia.Base.Views
         /// <param name="noBtnTitle">No button title.</param>
         public async Task<bool> ShowDialog(string title, string message, string yesBtnTitle = null, string noBtnTitle = null, TextAlignment textAlign=TextAlignment.Center) {
            
-            // Setup is queued on the UI thread without being awaited, while GetAnswer is awaited
-            // on the calling thread; a reset popup is expected so that a stale answer is not
-            // returned.
+            // Setup runs on the UI thread, and a caller off that thread waits for it, before
+            // GetAnswer is awaited on the calling thread; a reset popup is expected so that a
+            // stale answer is not returned.
             ThreadsControl.EnsureUIThread(() => {
                 // Reset clears the previous dialog content before the new title, message and
                 // buttons are set.

@@ -346,15 +346,15 @@ namespace TorvaNia.Base.Views.Home
 		}
 
 		/// <summary>
-		/// Off the main thread, the work is posted with BeginInvokeOnMainThread and this method
-		/// returns at once. The returned task then completes before the action has run.
+		/// Off the main thread, the work is posted with InvokeOnMainThreadAsync and awaited. The
+		/// returned task then completes after the action has run.
 		/// </summary>
 		public async Task ShowActivityIndicator(Func<Task> a, string alertTitle = null)
 		{
 			if (ThreadsControl.IsOnMainThread)
 				await showActivityIndicator(a, alertTitle);
 			else
-				Device.BeginInvokeOnMainThread(async () => await showActivityIndicator(a, alertTitle));
+				await Device.InvokeOnMainThreadAsync(async () => await showActivityIndicator(a, alertTitle));
 		}
 
 		private async Task showActivityIndicator(Func<Task> a, string alertTitle = null)

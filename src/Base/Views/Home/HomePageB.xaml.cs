@@ -246,9 +246,9 @@ namespace TorvaNia.Base.Views.Home
             }
             else
             {
-                // Off the main thread, the work is only queued. The returned task completes before
-                // the action has run.
-                Device.BeginInvokeOnMainThread(async () => await showActivityIndicator(a));
+                // Off the main thread, the work is posted and awaited. The returned task completes
+                // after the action has run.
+                await Device.InvokeOnMainThreadAsync(async () => await showActivityIndicator(a));
             }
         }
 

@@ -346,7 +346,7 @@ namespace TorvaNia.Base.Views.Home
             if (ThreadsControl.IsOnMainThread)
                 await showActivityIndicator(a, alertTitle);
             else
-                Device.BeginInvokeOnMainThread(async () => await showActivityIndicator(a, alertTitle));
+                await Device.InvokeOnMainThreadAsync(async () => await showActivityIndicator(a, alertTitle));
         }
 
         private async Task showActivityIndicator(Func<Task> a, string alertTitle = null)
