@@ -99,8 +99,7 @@ namespace TorvaNia.RxWebApi
                                     return ApiResponse<T>.ErrorResponse((int)response.StatusCode,"Operation " + partialUrl + "Failed: " + result);
 
                                 // An empty body deserializes to null: an invalid server response too.
-                                ApiResponse<T> response1 = JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings) ?? throw new JsonSerializationException("Empty reply from " + partialUrl);
-                                return response1;
+                                return JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings) ?? throw new JsonSerializationException("Empty reply from " + partialUrl);
                             }
                             catch (TaskCanceledException e)
                             {
@@ -187,8 +186,7 @@ namespace TorvaNia.RxWebApi
                                     return ApiResponse<T>.ErrorResponse((int)response.StatusCode,  "Operation " + partialUrl + "Failed: " + result);
 
                                 // An empty body deserializes to null: an invalid server response too.
-                                ApiResponse<T> response1 = JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings) ?? throw new JsonSerializationException("Empty reply from " + partialUrl);
-                                return response1;
+                                return JsonConvert.DeserializeObject<ApiResponse<T>>(result, SerializerSettings) ?? throw new JsonSerializationException("Empty reply from " + partialUrl);
                             }
                             catch (TaskCanceledException e)
                             {

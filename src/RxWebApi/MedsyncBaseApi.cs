@@ -21,8 +21,7 @@ namespace TorvaNia.RxWebApi
 
         public async Task<ApiResponse<CompanyStore[]>> GetStores(StoreLookupInfo info)
         {
-            var response = await SendPostAsync<CompanyStore[]>("Store/GetStores", JsonConvert.SerializeObject(info));
-            return response;
+            return await SendPostAsync<CompanyStore[]>("Store/GetStores", JsonConvert.SerializeObject(info));
         }
 
         /// <summary>
@@ -31,14 +30,12 @@ namespace TorvaNia.RxWebApi
         /// </summary>
         public async Task<ApiResponse<MedsyncCompanyStore[]>> GetStoresMedSync(StoreLookupInfo info, BrandInfo brandInfo)
         {
-            var response = await SendPostAsync<MedsyncCompanyStore[]>("Store/GetStoresMedSync", JsonConvert.SerializeObject(info), null, brandInfo.uidDeviceID, true);
-            return response;
+            return await SendPostAsync<MedsyncCompanyStore[]>("Store/GetStoresMedSync", JsonConvert.SerializeObject(info), null, brandInfo.uidDeviceID, true);
         }
 
         public async Task<ApiResponse<MedsyncCompanyStore[]>> GetStoresByZipCodeMedsync(StoreLookupInfo info, BrandInfo brandInfo)
         {
-            var response = await SendPostAsync<MedsyncCompanyStore[]>("Store/GetStoresByZipCodeMedsync", JsonConvert.SerializeObject(info), null, brandInfo.uidDeviceID, true);
-            return response;
+            return await SendPostAsync<MedsyncCompanyStore[]>("Store/GetStoresByZipCodeMedsync", JsonConvert.SerializeObject(info), null, brandInfo.uidDeviceID, true);
         }
 
         public async Task<ApiResponse<GPS>> GetForwardGeocode(AddressInfo info, BrandInfo brandInfo)
