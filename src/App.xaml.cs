@@ -60,10 +60,10 @@ namespace TorvaNia
         /// </summary>
         public static void UpdateStatusBar(bool goingHome = false)
         {
-            int activeTrace = TorvaNia.Base.Controllers.NavController.Navigation.NavigationStack.Count;
+            int stackDepth = TorvaNia.Base.Controllers.NavController.Navigation.NavigationStack.Count;
             
             NavigationPage nav = Application.Current.MainPage as NavigationPage;
-            if (activeTrace == 2 || goingHome)
+            if (stackDepth == 2 || goingHome)
             {
                 nav.BarTextColor = (Color)Application.Current.Resources["StatusBarHomeTextColor"];
             }
