@@ -94,7 +94,7 @@ namespace TorvaNia.Droid.BarcodeScanner
 
             // From API 23 the camera permission is granted at run time; on older versions it is
             // granted at install, so scanning starts directly.
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (CheckSelfPermission(Android.Manifest.Permission.Camera) != Permission.Granted)
                 {
@@ -295,7 +295,7 @@ namespace TorvaNia.Droid.BarcodeScanner
             headerStyleLayoutParams.AddRule(LayoutRules.CenterHorizontal);
             headerStyleLayoutParams.AddRule(LayoutRules.AlignParentTop);
 #pragma warning disable XA0001 // Find issues with Android API usage
-            ((ViewGroup.MarginLayoutParams)headerStyleLayoutParams).TopMargin = ToPixel(60);
+            headerStyleLayoutParams.TopMargin = ToPixel(60);
 #pragma warning restore XA0001 // Find issues with Android API usage
 
 
@@ -311,7 +311,7 @@ namespace TorvaNia.Droid.BarcodeScanner
             lblLayoutParams.AddRule(LayoutRules.CenterHorizontal);
             lblLayoutParams.AddRule(LayoutRules.AlignParentTop);
 #pragma warning disable XA0001 // Find issues with Android API usage
-            ((ViewGroup.MarginLayoutParams)lblLayoutParams).TopMargin = ToPixel(80);
+            lblLayoutParams.TopMargin = ToPixel(80);
 #pragma warning restore XA0001 // Find issues with Android API usage
 
             // instruction label added to overlay
@@ -336,7 +336,7 @@ namespace TorvaNia.Droid.BarcodeScanner
             bottonLayoutParams.AddRule(LayoutRules.CenterHorizontal);
             bottonLayoutParams.AddRule(LayoutRules.AlignParentBottom);
 #pragma warning disable XA0001 // Find issues with Android API usage
-            ((ViewGroup.MarginLayoutParams)bottonLayoutParams).BottomMargin = ToPixel(20);
+            bottonLayoutParams.BottomMargin = ToPixel(20);
 #pragma warning restore XA0001 // Find issues with Android API usage
 
 
