@@ -21,26 +21,26 @@ namespace TorvaNia.Base
 {
     public class ExceptionHandlerImp
     {
-        private static bool OnHandle { get; set; }
+        private static bool IsHandling { get; set; }
 
         public static bool Handle( Exception e )
         {
             // A call made while another is still running returns false, leaving the nested
             // exception unhandled.
-            if ( OnHandle )
+            if ( IsHandling )
                 return false;
 
-            OnHandle = true;
+            IsHandling = true;
 
             // Only Java IO failures count as handled, marked as API connection errors.
             if ( e is Java.IO.IOException )
             {
                 ExceptionManager.MarkExceptionAsAPIConnectionError( e );
-                OnHandle = false;
+                IsHandling = false;
                 return true;
             }
 
-            OnHandle = false;
+            IsHandling = false;
 
             return false;
         }
