@@ -3,7 +3,7 @@ using System;
 namespace TorvaNia.RxWebApi
 {
     /// <summary>
-    /// Determines the demo or production level public movement
+    /// Determines the demo or production level of the API
     /// </summary>
     public enum ApiProductionLevel
     {

@@ -257,7 +257,7 @@ namespace TorvaNia.RxWebApi
 
     /// <summary>
     /// Each call serializes its argument with Json.NET and posts it to a relative path under
-    /// Refill/. Where a contactId is taken, it goes out as the contact-id header for that request.
+    /// Refill/. Where a contactId is taken, it goes out as the X-ContactId header for that request.
     /// </summary>
     public class Refill : BaseApi, IRefill
     {
@@ -303,7 +303,7 @@ namespace TorvaNia.RxWebApi
         }
 
         /// <summary>
-        /// Takes no contactId, so this request carries no contact-id header.
+        /// Takes no contactId, so this request carries no X-ContactId header.
         /// </summary>
         public async Task<ApiResponse<string>> ParseBarcode(BarcodeInfo info)
         {
