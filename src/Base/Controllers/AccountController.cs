@@ -186,14 +186,14 @@ namespace TorvaNia.Base.Controllers
                         // build the same strings.
                         var storedUsernameKey = $"{AppText.Get("BrandName")}_rxtouch_username";
                         var storedPasswordKey = $"{AppText.Get("BrandName")}_rxtouch_pw";
-                        var exitingUserName = await SecureStorage.GetAsync(storedUsernameKey);
+                        var existingUserName = await SecureStorage.GetAsync(storedUsernameKey);
 
                         // True when no username is stored yet, or the stored username or password
                         // differs from this login's. Only then is the user asked to confirm with a
                         // fingerprint so the new credentials can be saved.
-                        var passwordMatchExists = exitingUserName != vcUsername || await SecureStorage.GetAsync(storedPasswordKey) != vcPassword;
+                        var credentialsDiffer = existingUserName != vcUsername || await SecureStorage.GetAsync(storedPasswordKey) != vcPassword;
 
-                        if (passwordMatchExists)
+                        if (credentialsDiffer)
                         {
                             var fingerprintresult = await Plugin.Fingerprint.CrossFingerprint.Current.AuthenticateAsync(AppResources.Get("AccountLogin_BiometricsAuthAccess"));
 
