@@ -27,7 +27,7 @@ namespace TorvaNia.Base.Models
 
         public static TransferModel GetDefault()
         {
-            var regis = new TransferModel();
+            var transfer = new TransferModel();
 
             // Restores the store the same way as the refill: "currentSelectedStore" first, then
             // "selectStore". A parse failure is logged and leaves the store unset.
@@ -36,8 +36,8 @@ namespace TorvaNia.Base.Models
                 try
                 {
                     var store = MiscUtils.GetAppStringProperty("currentSelectedStore");
-                    regis.SelectedStore = JsonConvert.DeserializeObject<CompanyStore>(store);
-                    regis.IsFinishedSelectStore = true;
+                    transfer.SelectedStore = JsonConvert.DeserializeObject<CompanyStore>(store);
+                    transfer.IsFinishedSelectStore = true;
                 }
                 catch (System.Exception e)
                 {
@@ -49,8 +49,8 @@ namespace TorvaNia.Base.Models
                 try
                 {
                     var store = MiscUtils.GetAppStringProperty("selectStore");
-                    regis.SelectedStore = JsonConvert.DeserializeObject<CompanyStore>(store);
-                    regis.IsFinishedSelectStore = true;
+                    transfer.SelectedStore = JsonConvert.DeserializeObject<CompanyStore>(store);
+                    transfer.IsFinishedSelectStore = true;
                 }
                 catch (System.Exception e)
                 {
@@ -60,9 +60,9 @@ namespace TorvaNia.Base.Models
 
 
             // The patient info step always starts unfinished.
-            regis.IsFinishedPatientInfo = false;
+            transfer.IsFinishedPatientInfo = false;
 
-            return regis;
+            return transfer;
         }
 
         /// <summary>
