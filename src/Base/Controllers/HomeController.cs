@@ -131,11 +131,11 @@ namespace TorvaNia.Base.Controllers
                         // example, 900000 becomes a 15-minute limit.
                         if(setting.fNumericValue > 0)
                         {
-                            AppConfigs.PatientProfileLimit = TimeSpan.FromMilliseconds((double)setting.fNumericValue);
+                            AppConfigs.PatientProfileLimit = TimeSpan.FromMilliseconds(setting.fNumericValue);
                         }
                         else if(setting.bIntValue > 0)
                         {
-                            AppConfigs.PatientProfileLimit = TimeSpan.FromMilliseconds((double)setting.bIntValue);
+                            AppConfigs.PatientProfileLimit = TimeSpan.FromMilliseconds(setting.bIntValue);
                         }
                     }
 
