@@ -91,10 +91,10 @@ namespace TorvaNia.Base.Services
         /// </summary>
         public static string Icon_Contacts = "Icon_Contacts.png";
         public static string Icon_EyeExam = "Icon_EyeExam.png";
+        public static string Icon_Tenfor10 = "Icon_Tenfor10.png";
         /// <summary>
         /// Uses a different file name from its field name.
         /// </summary>
-        public static string Icon_Tenfor10 = "Icon_Tenfor10.png";
         public static string Icon_WeeklyFlyer = "Icon_WeeklyAds.png";
 
         /// <summary>
