@@ -14,26 +14,26 @@ namespace TorvaNia.Base.UIControls
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BannerCarouselView : ContentView
 	{
-		public static readonly BindableProperty IsBottomDatePropertyName =
+		public static readonly BindableProperty IsBottomDateProperty =
 		   BindableProperty.Create("IsBottomDate", typeof(bool), typeof(bool), false);
 
 		/// <summary>
 		/// Read only when LoadView builds the dots, so later changes are not shown. When true, the
 		/// resources CustomPipColor and CustomPipBackgroundColor must exist as Colors.
 		/// </summary>
-		public static readonly BindableProperty IsCustomPipPropertyName =
+		public static readonly BindableProperty IsCustomPipProperty =
 		   BindableProperty.Create("IsCustomPip", typeof(bool), typeof(bool), false);
 
 		public bool IsBottomDate
 		{
-			get { return (bool)GetValue(IsBottomDatePropertyName); }
-			set { SetValue(IsBottomDatePropertyName, value); }
+			get { return (bool)GetValue(IsBottomDateProperty); }
+			set { SetValue(IsBottomDateProperty, value); }
 		}
 
 		public bool IsCustomPip
 		{
-			get { return (bool)GetValue(IsCustomPipPropertyName); }
-			set { SetValue(IsCustomPipPropertyName, value); }
+			get { return (bool)GetValue(IsCustomPipProperty); }
+			set { SetValue(IsCustomPipProperty, value); }
 		}
 
 		private BannerCarouselViewModel viewModel;

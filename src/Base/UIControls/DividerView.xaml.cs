@@ -6,7 +6,7 @@ using static TorvaNia.Base.Services.Diagnostics;
 
 namespace TorvaNia.Base.UIControls {
     public partial class DividerView : ContentView {
-        public static readonly BindableProperty MarginPropertyName =
+        public static readonly BindableProperty DividerMarginProperty =
                                              BindableProperty.Create(
                                               propertyName: "Margin",
                                               returnType: typeof(Thickness),
@@ -17,13 +17,13 @@ namespace TorvaNia.Base.UIControls {
         public Xamarin.Forms.Thickness DividerMargin {
             get {
                 ThicknessTypeConverter t = new ThicknessTypeConverter();
-                object o = GetValue(MarginPropertyName);
+                object o = GetValue(DividerMarginProperty);
                 return (Xamarin.Forms.Thickness)o;
             }
             set {
                 // The value must be stored before RebuildLayout, which reads it back into the new
                 // image's margin.
-                SetValue(MarginPropertyName, value);
+                SetValue(DividerMarginProperty, value);
                 RebuildLayout();
             }
         }
