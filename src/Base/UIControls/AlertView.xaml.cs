@@ -91,7 +91,7 @@ namespace TorvaNia.Base.UIControls
         /// </summary>
         public async Task WaitAnswer()
         {
-            var res = await WaitAnswerSource.Task;
+            await WaitAnswerSource.Task;
             ThreadsControl.EnsureUIThread(() => IsVisible = false);
         }
 

@@ -16,9 +16,7 @@ namespace TorvaNia.Base.UIControls {
 
         public Xamarin.Forms.Thickness DividerMargin {
             get {
-                ThicknessTypeConverter t = new ThicknessTypeConverter();
-                object o = GetValue(DividerMarginProperty);
-                return (Xamarin.Forms.Thickness)o;
+                return (Xamarin.Forms.Thickness)GetValue(DividerMarginProperty);
             }
             set {
                 // The value must be stored before RebuildLayout, which reads it back into the new

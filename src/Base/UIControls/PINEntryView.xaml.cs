@@ -65,8 +65,7 @@ namespace TorvaNia.Base.UIControls
                 return;
             }
 
-            var oldValue = args.NewTextValue;
-            var cleaned = Validator.Instance.PhoneNumber.Clean( oldValue );
+            var cleaned = Validator.Instance.PhoneNumber.Clean( args.NewTextValue );
             // Assigning Text raises TextChanged again; the second pass gets text that is already
             // cleaned, so it stops once Clean returns its input unchanged.
             sent.Text = cleaned;

@@ -13,8 +13,7 @@ namespace TorvaNia.Base.UIControls.BatchRefillCheckBoxConverter
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
             // The hard cast requires a bool binding. Null or another type throws.
-            var binValue = (bool)value;           
-            if (binValue)
+            if ((bool)value)
                 return (Color)Xamarin.Forms.Application.Current.Resources["PrescriptionRefillCheckBoxBackgroundColor"];
             return Color.Transparent;
 		}
