@@ -209,7 +209,7 @@ namespace TorvaNia.Base.UIControls
         {
             // Only iOS reserves space for the status bar. On other platforms the menu starts at
             // the top of the screen.
-            int top = Device.RuntimePlatform == "iOS" ? (int)Screen.iOSStatusBarHeight : 0;
+            int top = Device.RuntimePlatform == Device.iOS ? (int)Screen.iOSStatusBarHeight : 0;
             return top;
         }
 

@@ -60,17 +60,17 @@ namespace TorvaNia.Base.UIControls
 
         void Yes_Clicked(object sender, EventArgs e)
         {
-            Answer = 1;
+            Answer = (int)RateAppAnswer.YES;
         }
 
         void No_Clicked(object sender, System.EventArgs e)
         {
-            Answer = 2;
+            Answer = (int)RateAppAnswer.NO;
         }
 
         void Reminder_Clicked(object sender, System.EventArgs e)
         {
-            Answer = 3;
+            Answer = (int)RateAppAnswer.REMINDER;
         }
 
         public event DialogShowedEventHandler DialogShowed;
