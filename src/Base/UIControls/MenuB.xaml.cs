@@ -232,7 +232,7 @@ namespace TorvaNia.Base.UIControls
         {
             var items = HomeController.GetSideMenuItems();
 
-            var Menu = new StackLayout
+            var menu = new StackLayout
             {
                 Spacing = 1,
                 BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["MenuBItemSeparatorColor"],
@@ -248,13 +248,13 @@ namespace TorvaNia.Base.UIControls
             {
                 if (group != items[i].DrawerGroup)
                 {
-                    Menu.Children.Add(GetMenuGroupView(items[i]));
+                    menu.Children.Add(GetMenuGroupView(items[i]));
                     group = items[i].DrawerGroup;
                 }
-                Menu.Children.Add(GetMenuItemView(items[i]));
+                menu.Children.Add(GetMenuItemView(items[i]));
             }
 
-            return Menu;
+            return menu;
         }
 
         public View GetMenuItemView(AppProcess item)
