@@ -297,7 +297,7 @@ namespace TorvaNia.Base.Views
 				Style = GetResource<Style> ("WhiteButton"),
 				Text = LocalText ("Btn_Cancel")
 			};
-			cancelButton.Clicked += Candle_Clicked;
+			cancelButton.Clicked += Cancel_Clicked;
 			AutomationProperties.SetName (cancelButton, LocalText ("Btn_Cancel"));
 			AutomationProperties.SetIsInAccessibleTree (cancelButton, true);
 			ButtonsView.Children.Add (cancelButton);

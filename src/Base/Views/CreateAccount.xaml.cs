@@ -83,7 +83,7 @@ namespace TorvaNia.Base.Views
             }, AppResources.Get("CreateAccount_AlertTitle"), false);
         }
 
-        private async void Candle_Clicked(object sender, EventArgs e)
+        private async void Cancel_Clicked(object sender, EventArgs e)
         {
             await ShowActivityIndicator(async () =>
             {
