@@ -200,8 +200,7 @@ namespace TorvaNia.Base.Views
             if (!await CheckForDuplicatesScanner(parsedBarcodeValue))
             {
                 LastRxTextBox.Text = parsedBarcodeValue;
-                // Entry method 2 marks a scanned number, and 1 marks a typed one.
-                LastRxTextBox.RxEntryMethod = 2;
+                LastRxTextBox.RxEntryMethod = (int)RxEntryMethod.Scanned;
                 // The scanned value fills the last box, so a fresh empty box is needed for the
                 // next number.
                 CheckAddNewRxTextBox();
@@ -265,12 +264,12 @@ namespace TorvaNia.Base.Views
             // A trailing empty box is always added and marked required. It is hidden once ten
             // numbers are already loaded.
             if (Data.RxNumbers == null || Data.RxNumbers.Count < 10)
-                AddNewRxTextBox("", true, true, 1);
+                AddNewRxTextBox("", true, true, (int)RxEntryMethod.Typed);
             else
-                AddNewRxTextBox("", false, true, 1);
+                AddNewRxTextBox("", false, true, (int)RxEntryMethod.Typed);
         }
 
-        private void AddNewRxTextBox(string text, bool isVisible = true, bool required = false, int method = 1, string vcCompanyStoreID = "")
+        private void AddNewRxTextBox(string text, bool isVisible = true, bool required = false, int method = (int)RxEntryMethod.Typed, string vcCompanyStoreID = "")
         {
             var rxTextBox = new RxTextBox();
             rxTextBox.IsVisible = isVisible;
@@ -406,7 +405,7 @@ namespace TorvaNia.Base.Views
                 if (!await CheckForDuplicatesManual(source))
                 {
                     // Whatever the box held before, a value confirmed here counts as typed.
-                    source.RxEntryMethod = 1; //reset in case user pasted from app
+                    source.RxEntryMethod = (int)RxEntryMethod.Typed; //reset in case user pasted from app
 
                     CheckAddNewRxTextBox();
                 }
