@@ -328,7 +328,7 @@ namespace TorvaNia.Base.Views
 		/// </summary>
 		private static string LocalText (string key)
 		{
-			return (string)((IMarkupExtension)new AppText { Text = key }).ProvideValue (null);
+			return (string)new AppText { Text = key }.ProvideValue (null);
 		}
 
 		#endregion

@@ -238,7 +238,7 @@ namespace TorvaNia.Base.Views {
 		{
 			// Passes a null service provider, so this works only while AppText resolves text from
 			// its key alone.
-			return (string)((IMarkupExtension)new AppText { Text = key }).ProvideValue (null);
+			return (string)new AppText { Text = key }.ProvideValue (null);
 		}
 
 		private static Label CreateHeaderLabel (string textKey)

@@ -259,7 +259,7 @@ namespace TorvaNia.Base.Views.Home
 
 		public void SetUpSideMenu()
 		{
-			SideIMenu = HomeController.GetSideMenu() as IMenu;
+			SideIMenu = HomeController.GetSideMenu();
 			// The container becomes visible before the show animation starts and is hidden only
 			// after the hide animation finishes, so the menu stays visible for the whole
 			// animation.

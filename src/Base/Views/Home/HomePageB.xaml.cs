@@ -208,7 +208,7 @@ namespace TorvaNia.Base.Views.Home
                 // from FromX/FromY, whatever the current offset is.
                 MainContent.TranslationX = args.FromX;
                 MainContent.TranslationY = args.FromY;
-                await MainContent.TranslateTo(args.ToX, args.ToY, (uint)args.Duration, Easing.SinInOut);
+                await MainContent.TranslateTo(args.ToX, args.ToY, args.Duration, Easing.SinInOut);
             }
             else
             {
