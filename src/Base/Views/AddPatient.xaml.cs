@@ -95,7 +95,7 @@ namespace TorvaNia.Base.Views
                 // copied here, only after the text passed the birth date check.
                 Data.DOB = SafeConvert.ToDateTime(DOB.Text);
 
-                bool success = await AccountController.AddPatient(Data);
+                await AccountController.AddPatient(Data);
 
                 // The account is reloaded and the page switched whatever AddPatient returned;
                 // success is not checked here.

@@ -70,7 +70,7 @@ namespace TorvaNia.Base.Views
 
                 // The result is not inspected; the success alert shows whenever the call returns
                 // without throwing.
-                var result = await AccountController.SubmitPasswordReset(this.UserName.Text, this.Email.Text, this.LastName.Text, phone, this.ZipCode.Text, this.Password.Text);
+                await AccountController.SubmitPasswordReset(this.UserName.Text, this.Email.Text, this.LastName.Text, phone, this.ZipCode.Text, this.Password.Text);
                 await ShowAlertAsync(AppResources.Get("RecoverPassword_AlertTitle"), AppResources.Get("RecoverPassword_Success"));
                 NavController.SwitchPage(await AccountController.Validate(false), true);
             }, AppResources.Get("RecoverPassword_AlertTitle"), false);

@@ -176,7 +176,7 @@ namespace TorvaNia.Base.Views
             PrescriptionsViewContainer.Content = PrescriptionsView;
             // Scrolling back to the start is not awaited, so the refill buttons hide without
             // waiting for it.
-            var t = PrescriptionsViewContainer.ScrollToAsync(PrescriptionsViewContainer,
+            PrescriptionsViewContainer.ScrollToAsync(PrescriptionsViewContainer,
                 ScrollToPosition.Start, false);
             HideRefillButtons();
         }

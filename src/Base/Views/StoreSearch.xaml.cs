@@ -28,7 +28,7 @@ namespace TorvaNia.Base.Views {
             // currentInstruction and zipInstruction, which stay null until it runs.
             LoadCurrentLocationView(currentInstruction);
             LoadAddressSearchView(zipInstruction);
-            var getLocationTask = Plugin.Geolocator.CrossGeolocator.Current.GetLastKnownLocationAsync();
+            Plugin.Geolocator.CrossGeolocator.Current.GetLastKnownLocationAsync();
         }
         string currentInstruction;
         string zipInstruction;

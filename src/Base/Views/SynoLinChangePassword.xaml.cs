@@ -61,7 +61,7 @@ namespace TorvaNia.Base.Views
 
                 // The returned string is not examined; the success alert follows whenever the call
                 // completes.
-                var validationString = await AccountController.SubmitSynoLinChangePassword(OldPassword.Text, Password.Text);
+                await AccountController.SubmitSynoLinChangePassword(OldPassword.Text, Password.Text);
 
                 await ShowAlertAsync(i18n.AppResources.Get("SynoLin_ChangePassword_AlertTitle"), i18n.AppResources.Get("SynoLin_ChangePassword_Success"));
                 NavController.GoHome();

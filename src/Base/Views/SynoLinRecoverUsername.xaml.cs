@@ -38,7 +38,7 @@ namespace TorvaNia.Base.Views {
 					return;
 				}
 				//Send recovery request
-				string iToken = await AccountController.SubmitSynoLinRecoverUsername(Email.Text);
+				await AccountController.SubmitSynoLinRecoverUsername(Email.Text);
 				// The returned token is not read; success is shown once the request call completes
 				// without throwing.
 				await ShowAlertAsync(AppResources.Get("SynoLin_RecoverUsername_AlertTitle"), AppResources.Get("SynoLin_RecoverUsername_Success"));
