@@ -109,24 +109,24 @@ namespace TorvaNia.Base.Views
                     header.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
          addressStack.Children.Add(header);
 
-         var image = new Label { Text = Store.nvcAddress1};
+         var addressLine1 = new Label { Text = Store.nvcAddress1};
          
-         image.Style = (Style)Xamarin.Forms.Application.Current.Resources["BaseLabel"];
-         image.SetValue(AutomationProperties.NameProperty, image.Text);
-         image.SetValue(AutomationProperties.HelpTextProperty, image.Text);
-         image.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
+         addressLine1.Style = (Style)Xamarin.Forms.Application.Current.Resources["BaseLabel"];
+         addressLine1.SetValue(AutomationProperties.NameProperty, addressLine1.Text);
+         addressLine1.SetValue(AutomationProperties.HelpTextProperty, addressLine1.Text);
+         addressLine1.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
 
-         addressStack.Children.Add(image);
+         addressStack.Children.Add(addressLine1);
 
         
 
          //Addresss - Double columns Row 1
-         var address2Address2 = new Label { Text = string.Format("{0}, {1} {2}", Store.nvcCity, Store.nvcState, Store.vcZip)};
-         address2Address2.Style = (Style)Xamarin.Forms.Application.Current.Resources["BaseLabel"];
-         address2Address2.SetValue(AutomationProperties.NameProperty, address2Address2.Text);
-         address2Address2.SetValue(AutomationProperties.HelpTextProperty, address2Address2.Text);
-        address2Address2.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
-         addressStack.Children.Add(address2Address2);
+         var cityStateZip = new Label { Text = string.Format("{0}, {1} {2}", Store.nvcCity, Store.nvcState, Store.vcZip)};
+         cityStateZip.Style = (Style)Xamarin.Forms.Application.Current.Resources["BaseLabel"];
+         cityStateZip.SetValue(AutomationProperties.NameProperty, cityStateZip.Text);
+         cityStateZip.SetValue(AutomationProperties.HelpTextProperty, cityStateZip.Text);
+        cityStateZip.SetValue(AutomationProperties.IsInAccessibleTreeProperty, true);
+         addressStack.Children.Add(cityStateZip);
 
          //Add AddressStack into Grid
          addressDetailsGrid.Children.Add(addressStack, 0, 0);
