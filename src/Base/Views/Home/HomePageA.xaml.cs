@@ -68,10 +68,9 @@ namespace TorvaNia.Base.Views.Home
 		}
 
 		/// <summary>
-		/// Lays tiles out two per row, left then right. r counts the tiles placed so far and c is
-		/// the grid row; Children.Add takes the column before the row. An odd last tile spans both
-		/// columns. For example, 5 tiles fill rows 0 and 1 in pairs, and the fifth tile sits alone
-		/// in row 2 across both columns.
+		/// Lays tiles out two per row, left then right; Children.Add takes the column before the
+		/// row. An odd last tile spans both columns. For example, 5 tiles fill rows 0 and 1 in
+		/// pairs, and the fifth tile sits alone in row 2 across both columns.
 		/// </summary>
 		public Grid GenerateMenuGrid()
 		{
@@ -95,11 +94,11 @@ namespace TorvaNia.Base.Views.Home
 			grid.ColumnDefinitions.Add(new ColumnDefinition {Width = new GridLength(1, GridUnitType.Star)});
 			grid.ColumnDefinitions.Add(new ColumnDefinition {Width = new GridLength(1, GridUnitType.Star)});
 
-			int c = 0;
-			int r = 0;
+			int row = 0;
+			int placed = 0;
 
 			// A non-empty custom order decides both which tiles appear and their sequence. Titles
-			// that match no menu item are skipped and do not advance r.
+			// that match no menu item are skipped and do not advance placed.
 			if (ProcessControllerFactory.CustomMenuAOrder != null
 				&& ProcessControllerFactory.CustomMenuAOrder.Count > 0)
 			{
@@ -110,30 +109,30 @@ namespace TorvaNia.Base.Views.Home
 					{
 						AppProcess processItem = menuItems[menuItemIndex];
 						// A tile at an even position opens a new auto-height row in column 0.
-						if (r % 2 == 0)
+						if (placed % 2 == 0)
 						{
 							grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
 							// This is compared with the number of titles in the order list that
 							// match a menu item, i.e. the tiles that will be placed.
-							if (r + 1 == ProcessControllerFactory.CustomMenuAOrder.Count(t => menuItems.Exists(a => a.Title == t)))
+							if (placed + 1 == ProcessControllerFactory.CustomMenuAOrder.Count(t => menuItems.Exists(a => a.Title == t)))
 							{
 								View menuItemView = GetMenuItemView(processItem);
-								grid.Children.Add(menuItemView, 0, c);
+								grid.Children.Add(menuItemView, 0, row);
 								Grid.SetColumnSpan(menuItemView, 2);
 							}
 							else
 							{
-								grid.Children.Add(GetMenuItemView(processItem), 0, c);
+								grid.Children.Add(GetMenuItemView(processItem), 0, row);
 							}
 						}
 						else
 						{
 							// A tile at an odd position fills column 1, which completes the row,
 							// so the row index moves on.
-							grid.Children.Add(GetMenuItemView(processItem), 1, c);
-							c++;
+							grid.Children.Add(GetMenuItemView(processItem), 1, row);
+							row++;
 						}
-						r++;
+						placed++;
 					}
 				}
 			}
@@ -141,26 +140,26 @@ namespace TorvaNia.Base.Views.Home
 			{
 				foreach (AppProcess processItem in menuItems)
 				{
-					if (r % 2 == 0)
+					if (placed % 2 == 0)
 					{
 						grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-						if (r + 1 == menuItems.Count)
+						if (placed + 1 == menuItems.Count)
 						{
 							View menuItemView = GetMenuItemView(processItem);
-							grid.Children.Add(menuItemView, 0, c);
+							grid.Children.Add(menuItemView, 0, row);
 							Grid.SetColumnSpan(menuItemView, 2);
 						}
 						else
 						{
-							grid.Children.Add(GetMenuItemView(processItem), 0, c);
+							grid.Children.Add(GetMenuItemView(processItem), 0, row);
 						}
 					}
 					else
 					{
-						grid.Children.Add(GetMenuItemView(processItem), 1, c);
-						c++;
+						grid.Children.Add(GetMenuItemView(processItem), 1, row);
+						row++;
 					}
-					r++;
+					placed++;
 				}
 			}
 			return grid;
