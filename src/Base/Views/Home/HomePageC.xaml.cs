@@ -174,21 +174,21 @@ namespace TorvaNia.Base.Views.Home
             icon.Style = (Style)Application.Current.Resources["HomeCItemImageStyle"];
             grid.Children.Add(icon, 0, 0);
 
-            var innerGrid = new StackLayout();
-            innerGrid.Spacing = 0;
-            innerGrid.VerticalOptions = LayoutOptions.Center;
-            innerGrid.HorizontalOptions = LayoutOptions.FillAndExpand;
+            var textStack = new StackLayout();
+            textStack.Spacing = 0;
+            textStack.VerticalOptions = LayoutOptions.Center;
+            textStack.HorizontalOptions = LayoutOptions.FillAndExpand;
 
             var optionLabel = new Label() { Text = labelText };
             optionLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
             optionLabel.Style = (Style)Application.Current.Resources["HomeCItemLabelStyle"];
-            innerGrid.Children.Add(optionLabel);
+            textStack.Children.Add(optionLabel);
 
             var descriptionLabel = new Label() { Text = i18n.AppResources.Get("HomeMenu_" + item.Title + "_Description") };
             descriptionLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
             descriptionLabel.Style = (Style)Application.Current.Resources["HomeCItemDescriptionStyle"];
-            innerGrid.Children.Add(descriptionLabel);
-            grid.Children.Add(innerGrid, 1, 0);
+            textStack.Children.Add(descriptionLabel);
+            grid.Children.Add(textStack, 1, 0);
             
             var arrowImage = new Image() { Source = Images.ArrowRight };
             arrowImage.VerticalOptions = LayoutOptions.Center;
