@@ -44,26 +44,26 @@ namespace TorvaNia.Base.Views {
 				await ShowAlertAsync(AppResources.Get("SynoLin_RecoverUsername_AlertTitle"), AppResources.Get("SynoLin_RecoverUsername_Success"));
 
 				//Redirect
-				var iPage = await AccountController.Validate(false);
+				var nextPage = await AccountController.Validate(false);
 				// Unlike cancel and back, this call passes true to SwitchPage after a successful
 				// request.
-				NavController.SwitchPage(iPage, true);
+				NavController.SwitchPage(nextPage, true);
 			}, AppResources.Get("SynoLin_RecoverUsername_AlertTitle"));
 		}
 
 		// Cancel Button Touched
 		async void Cancel_Clicked(object sender, EventArgs e) {
 			await ShowActivityIndicator(async () => {
-				var iPage = await AccountController.Validate(false);
-				NavController.SwitchPage(iPage);
+				var nextPage = await AccountController.Validate(false);
+				NavController.SwitchPage(nextPage);
 			});
 		}
 
 		// Back action
 		protected override async Task<bool> OnBackActionAsync() {
 			await ShowActivityIndicator(async () => {
-				var iPage = await AccountController.Validate(false);
-				NavController.SwitchPage(iPage);
+				var nextPage = await AccountController.Validate(false);
+				NavController.SwitchPage(nextPage);
 			});
 
 			// Returning true marks the back action as handled here, so the page itself routes back
