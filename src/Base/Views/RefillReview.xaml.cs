@@ -113,7 +113,7 @@ namespace TorvaNia.Base.Views
                     WidthRequest = 44
                 };
 
-                StackLayout StackLayout = new StackLayout
+                StackLayout editStackLayout = new StackLayout
                 {
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.EndAndExpand
@@ -137,9 +137,9 @@ namespace TorvaNia.Base.Views
                     Style = (Style)Application.Current.Resources["EditInfo"],
                 };
 
-                containerStackLayout.Children.Add(StackLayout);
-                StackLayout.Children.Add(EditImage);
-                StackLayout.Children.Add(EditLabel);
+                containerStackLayout.Children.Add(editStackLayout);
+                editStackLayout.Children.Add(EditImage);
+                editStackLayout.Children.Add(EditLabel);
 
                 // The container carries the accessible name, so screen readers announce the whole
                 // edit area as one element.
