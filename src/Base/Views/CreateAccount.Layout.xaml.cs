@@ -297,7 +297,7 @@ namespace TorvaNia.Base.Views
 				Style = GetResource<Style> ("WhiteButton"),
 				Text = LocalText ("Btn_Cancel")
 			};
-			cancelButton.Clicked += Candle_Clicked;
+			cancelButton.Clicked += Cancel_Clicked;
 			AutomationProperties.SetName (cancelButton, LocalText ("Btn_Cancel"));
 			AutomationProperties.SetIsInAccessibleTree (cancelButton, true);
 			ButtonsView.Children.Add (cancelButton);
@@ -328,7 +328,7 @@ namespace TorvaNia.Base.Views
 		/// </summary>
 		private static string LocalText (string key)
 		{
-			return (string)((IMarkupExtension)new AppText { Text = key }).ProvideValue (null);
+			return (string)new AppText { Text = key }.ProvideValue (null);
 		}
 
 		#endregion
