@@ -338,8 +338,8 @@ namespace TorvaNia.Base.Views.Home
         }
 
         /// <summary>
-        /// When called off the main thread this returns as soon as the work is queued, not when it
-        /// finishes, so callers on a background thread cannot rely on the process having completed.
+        /// Off the main thread, the work is posted with InvokeOnMainThreadAsync and awaited. The
+        /// returned task then completes after the action has run.
         /// </summary>
         public async Task ShowActivityIndicator(Func<Task> a, string alertTitle = null)
         {
